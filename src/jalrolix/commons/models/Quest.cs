@@ -1,0 +1,7 @@
+namespace quarefen.jalrolix.commons.models
+{
+    public class Quest
+    {
+        public string name;
+    }
+}

@@ -1,0 +1,10 @@
+namespace quarefen.jalrolix.services
+{
+    public class SubscribeData
+    {
+        /// <summary>
+        /// Login name sent at subscription.
+        /// </summary>
+        public string login;
+    }
+}

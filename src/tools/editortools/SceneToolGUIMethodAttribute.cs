@@ -1,0 +1,7 @@
+using System ;
+namespace quarefen.tools.editortools {
+
+	[AttributeUsage (AttributeTargets.Method)]
+	public class SceneToolGUIMethodAttribute:Attribute {
+	}
+}
