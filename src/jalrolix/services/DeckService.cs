@@ -68,7 +68,7 @@ namespace quarefen.jalrolix.services
                 (success, result, error) =>
                 {
                     OnRequestResult(callback, success, result, error);
-                }, Method: HTTPMethods.Get);
+                }, method: HTTPMethods.Get);
         }
 
         void OnRequestResult(Action<Collection> callback, bool success, REST_Collection result, REST_Error error)
@@ -191,7 +191,7 @@ namespace quarefen.jalrolix.services
                 (success, result, error) =>
                 {
                     OnRequestResult(callback, success, result, error);
-                }, Method: HTTPMethods.Get);
+                }, method: HTTPMethods.Get);
         }
 
         void OnRequestResult(Action<List<Deck>> callback, bool success, REST_Decks result, REST_Error error)
@@ -274,7 +274,7 @@ namespace quarefen.jalrolix.services
                 (success, result, error) =>
                 {
                     OnRequestResult(callback, success, result, error);
-                }, Method: method);
+                }, method: method);
         }
 
         void OnRequestResult(Action<bool, int> callback, bool success, REST_DeckUpdateResponse result, REST_Error error)
@@ -318,7 +318,7 @@ namespace quarefen.jalrolix.services
                 (success, result, error) =>
                 {
                     OnRequestResult(callback, success, result, error);
-                }, Method: HTTPMethods.Delete);
+                }, method: HTTPMethods.Delete);
         }
 
         void OnRequestResult(Action<bool> callback, bool success, REST_DeckUpdateResponse result, REST_Error error)

@@ -97,12 +97,12 @@ namespace quarefen.jalrolix.services
             if (result.error_description != null && !result.error_description.Equals(String.Empty))
             {
                 rResult.error = result.error_description;
-                rResult.delta = this.data.deltas[result.card.Carte_woky_id, result.card.Carte_bonus_id];
+                rResult.delta = this.data.deltas[result.card.Carte_woky_id, result.card.Carte_bonus_id, result.card.Carte_demo];
                 callback?.Invoke(rResult);
                 return;
             }
 
-            rResult.delta = this.data.deltas[result.card.Carte_woky_id, result.card.Carte_bonus_id];
+            rResult.delta = this.data.deltas[result.card.Carte_woky_id, result.card.Carte_bonus_id, result.card.Carte_demo];
 
             rResult.lux = result.lux;
 

@@ -1,0 +1,9 @@
+namespace quarefen.jalrolix.commons.models
+{
+    public enum Rarity
+    {
+        Common,
+        Rare,
+        Legendary
+    }
+}
