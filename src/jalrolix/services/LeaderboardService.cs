@@ -14,10 +14,7 @@ namespace quarefen.jalrolix.services
     [CreateAssetMenu(menuName = "Huby/Services/Leaderboard Service Data")]
     public class LeaderboardServiceData : ServiceData
     {
-        /// <summary>
-        /// Unlike the other services this path has no leading slash.
-        /// </summary>
-        public string actionUri = "v1/leaderboard";
+        public string actionUri = "/leaderboard";
 
         public HubyClans clans;
 
@@ -251,11 +248,14 @@ namespace quarefen.jalrolix.services
                 leaderboards.global.top.Add(publicProfile);
             }
 
-            // circles is assigned after the callback has already run, so callers reading it
-            // synchronously inside the callback see null.
-            if (callback != null) callback(leaderboards);
+            // The circles board is empty but for the player's own row, so it can be shown.
+            leaderboards.circles = new Leaderboard()
+            {
+                top = new List<commons.models.PublicProfile>(),
+                around = new AroundPlayer() { previous = new PublicProfile(), me = leaderboards.global.around.me, next = new PublicProfile() }
+            };
 
-            leaderboards.circles = new Leaderboard();
+            if (callback != null) callback(leaderboards);
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace quarefen.jalrolix.services
         }
 
         /// <summary>
-        /// The search text is placed straight into the path, for example "v1/leaderboard/bob", and
+        /// The search text is placed straight into the path, for example "/leaderboard/bob", and
         /// is not escaped here.
         /// </summary>
         public void GetLeaderboardSearch(Action<LeaderboardSearchList> callback, string searchContent)

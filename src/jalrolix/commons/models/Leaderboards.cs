@@ -51,7 +51,7 @@ namespace quarefen.jalrolix.commons.models
         public Leaderboard global;
         public Leaderboard clan;
         /// <summary>
-        /// Only ever set to an empty board.
+        /// Only ever set to an empty board that holds the player's own row.
         /// </summary>
         public Leaderboard circles;
     }
