@@ -18,6 +18,9 @@ namespace TMPro
         public TextAlignmentOptions alignment { get; set; }
         public bool enableWordWrapping { get; set; } = true;
         public int maxVisibleCharacters { get; set; } = 99999;
+        Material fontMaterialValue;
+        /// <summary>This text's own material, made on first use.</summary>
+        public Material fontMaterial => fontMaterialValue ?? (fontMaterialValue = new Material());
         /// <summary>Approximated from the character count: half the font size per character.</summary>
         public float preferredWidth => text.Length * fontSize * 0.5f;
         public float preferredHeight => fontSize * 1.2f;

@@ -117,7 +117,7 @@ namespace UnityEngine
         public static void Save() { File.WriteAllText(loadedFrom ?? Path.Combine(Application.persistentDataPath, "playerprefs.json"), JsonConvert.SerializeObject(Values)); }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
+    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, F = 102, R = 114, Mouse0 = 323 }
 
     public static class Input
     {

@@ -140,6 +140,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p) { return Vector3.InverseScale(Quaternion.Inverse(rotation) * (p - position), lossyScale); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+        public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
@@ -148,7 +149,11 @@ namespace UnityEngine
         }
 
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
+        }
         public void Translate(Vector3 t) { position = position + rotation * t; }
         public void LookAt(Vector3 worldPosition) { }
     }

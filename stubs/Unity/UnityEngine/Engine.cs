@@ -1,14 +1,15 @@
-// Stand-in for the Unity engine: the editor attributes, assets without content (Sprite, textures,
-// AudioClip), and the engine components the game touches (CanvasGroup, Canvas, Renderer,
-// Collider, Camera, ParticleSystem, Animator with StateMachineBehaviours), plus UnityEvent.
-// Nothing is drawn: these keep the values the game sets.
+// Stand-in for the Unity engine: the editor attributes, assets without content (Sprite, AudioClip;
+// textures keep their pixels), and the engine parts the game touches (CanvasGroup, Canvas,
+// Renderer, Collider, Camera, ParticleSystem, Animator with StateMachineBehaviours, shader
+// property ids and Material), plus UnityEvent. Nothing is drawn: these keep the values the game
+// sets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
@@ -55,9 +56,24 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
+    public struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+    }
+
+    /// <summary>Keeps its pixels, row by row from the bottom, as Unity does; they start transparent black.</summary>
     public class Texture2D : Texture
     {
+        Color32[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Color32[] GetPixels32() { return (Color32[])(pixels ?? new Color32[width * height]).Clone(); }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            if (colors.Length != width * height) throw new ArgumentException("Texture2D.SetPixels32: the array does not match the texture's size");
+            pixels = (Color32[])colors.Clone();
+        }
     }
 
     public class RenderTexture : Texture { }
@@ -76,6 +92,19 @@ namespace UnityEngine
     }
 
     public class AudioClip : Object { }
+
+    public static class Shader
+    {
+        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        public static int PropertyToID(string name) { if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1; return id; }
+    }
+
+    /// <summary>Keeps the property values set on it.</summary>
+    public class Material : Object
+    {
+        readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
+        public void SetColor(int nameID, Color value) { colors[nameID] = value; }
+    }
 
     public class TextAsset : Object
     {

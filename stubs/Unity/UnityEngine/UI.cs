@@ -49,6 +49,7 @@ namespace UnityEngine.EventSystems
         public GameObject pointerDrag { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
+        public List<GameObject> hovered { get; set; } = new List<GameObject>();
     }
 }
 
@@ -68,6 +69,7 @@ namespace UnityEngine.UI
 
     public abstract class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Awake() { }
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
