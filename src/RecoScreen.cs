@@ -80,10 +80,10 @@ public class RecoScreen : MonoBehaviour
          PermissionService permservice = Services.Instance.GetService<PermissionService>();
          // The permission is requested only when not already granted; a refusal offers to open the
          // app settings instead.
-         bool bAlreadyAuthorized = permservice.GetPermissionStatus(PermissionType.CAMERA);
+         bool bAlreadyAuthorized = permservice.GetPermissionStatus(PermissionType.Camera);
          if (!bAlreadyAuthorized)
          {
-            permservice.RequestPermission(PermissionType.CAMERA,
+            permservice.RequestPermission(PermissionType.Camera,
                granted =>
                {
                   if(OnLoseFocusForCameraRequest != null)

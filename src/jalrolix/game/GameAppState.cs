@@ -1,12 +1,8 @@
 using quarefen.jalrolix.commons.models;
 using quarefen.jalrolix.game.ui;
-using quarefen.jalrolix.game.user;
-using quarefen.jalrolix.game.decks;
-using quarefen.jalrolix.tutorial;
 using quarefen.management.game;
 using quarefen.scenesmanagement;
 using quarefen.VSS;
-using quarefen.scenesmanagement.loaders;
 using quarefen.VSS.defaults;
 using quarefen.jalrolix.commons;
 using UnityEngine;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using quarefen.VSS.defaults;
 using System.Linq;
 using quarefen.VSS.services;
-using quarefen.jalrolix.extensions;
 using quarefen.jalrolix.services;
 using TMPro;
 using UnityEngine;

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using quarefen.VSS.services;
 using UnityEngine.SceneManagement;
-using quarefen.jalrolix.commons.services;
 using quarefen.jalrolix.commons.models;
 using quarefen.VSS;
-using quarefen.jalrolix.commons.persistency;
-using quarefen.jalrolix.server.services;
 using quarefen.jalrolix.game.ui;
 using quarefen.jalrolix.commons.ui;
-using quarefen.jalrolix.game.match;
 
 namespace quarefen.jalrolix.game.rules {
     /// <summary>

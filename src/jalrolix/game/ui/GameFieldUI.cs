@@ -138,7 +138,7 @@ namespace quarefen.jalrolix.game.ui
             {
                 if(delta.isActiveAndEnabled == true && hiddenDeltas < 2)
                 {
-                    delta.HideDelta();
+                    delta.HideDelta(null);
                     delta.Stack.PlayerStartTurn();
                     delta.Stack.HideMask();
                     hiddenDeltas++;
@@ -164,7 +164,7 @@ namespace quarefen.jalrolix.game.ui
             {
                 if(delta.isActiveAndEnabled == true)
                 {
-                    delta.ShowDelta();
+                    delta.ShowDelta(null);
                     delta.Stack.PlayerEndTurn();
                     delta.Stack.ShowMask();
                 }

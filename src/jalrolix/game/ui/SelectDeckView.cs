@@ -3,17 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using quarefen.jalrolix.audio;
 using quarefen.jalrolix.commons.models;
-using quarefen.jalrolix.commons.services;
 using quarefen.jalrolix.commons.ui;
 using quarefen.jalrolix.decks.ui;
-using quarefen.jalrolix.dialogs;
-using quarefen.jalrolix.localization;
-using quarefen.jalrolix.network.services;
-using quarefen.jalrolix.tutoMentor;
 using quarefen.jalrolix.ui;
-using quarefen.jalrolix.ui.components.common;
 using quarefen.VSS;
 using quarefen.VSS.services;
 

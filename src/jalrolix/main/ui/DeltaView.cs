@@ -64,7 +64,7 @@ namespace quarefen.jalrolix.main.ui
                 {
                     deltaZoom.Show(delta, null);
                 };
-                collectionPanel.Init(profileService.Profile.collection);
+                collectionPanel.Init(profileService.Profile.collection, new CollectionFilter());
                 decksPanel.Init(profileService.Profile.decks);
                 decksPanel.gameObject.SetActive(false);
                 decksPanel.OnAddDeckButton += AddNewDeck;

@@ -1,6 +1,7 @@
 using quarefen.jalrolix.commons.models;
 using quarefen.jalrolix.commons.ui;
 using quarefen.jalrolix.services;
+using quarefen.VSS;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
