@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using quarefen.VSS;
 using UnityEngine;
 using Xunit;
@@ -57,34 +56,6 @@ namespace Game.Tests
             go.SetActive(false);
             if (parent != null) go.transform.SetParent(parent, false);
             return go;
-        }
-
-        protected static T Set<T>(object target, string field, T value)
-        {
-            Field(target.GetType(), field).SetValue(target, value);
-            return value;
-        }
-
-        protected static T Get<T>(object target, string field) { return (T)Field(target.GetType(), field).GetValue(target); }
-
-        protected static object Call(object target, string method, params object[] args)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (m != null) return m.Invoke(target, args);
-            }
-            throw new MissingMethodException(target.GetType().Name, method);
-        }
-
-        static FieldInfo Field(Type type, string name)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(type.Name, name);
         }
 
         protected static void Run(Func<bool> condition, float maxSeconds = 60f)

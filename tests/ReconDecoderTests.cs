@@ -29,13 +29,9 @@ namespace Game.Tests
             view.SetPixels32(pixels);
             DeviceCamera.view = view;
 
-            GameObject go = Inactive("Camera");
-            ReconCamera camera = go.AddComponent<ReconCamera>();
-            Set(camera, "image", new GameObject("preview").AddComponent<RawImage>());
-            Set(camera, "torchToggle", new GameObject("torch").AddComponent<Toggle>());
-            Set(camera, "scanAnimation", new GameObject("scan").transform);
-            ReconDecoder decoder = go.AddComponent<ReconDecoder>();
-            Set(decoder, "reconCamera", camera);
+            ReconDecoder decoder = Prefab.Build<ReconDecoder>();
+            ReconCamera camera = decoder.Get<ReconCamera>("reconCamera");
+            decoder.gameObject.SetActive(true);
             var read = new List<string>();
             decoder.onQRScanFinished += read.Add;
 

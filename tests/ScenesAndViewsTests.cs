@@ -79,21 +79,13 @@ namespace Game.Tests
             Assert.Null(view);
         }
 
-        static Button NewButton(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<Button>();
-        }
-
         static PopupView NewPopup(out Button yes, out Button no, out TextMeshProUGUI message)
         {
-            GameObject go = Inactive("popup");
-            PopupView popup = go.AddComponent<PopupView>();
-            yes = Set(popup, "yesButton", NewButton("yes", go.transform));
-            no = Set(popup, "noButton", NewButton("no", go.transform));
-            message = Set(popup, "message", new GameObject("message").AddComponent<TextMeshProUGUI>());
-            go.SetActive(true);
+            PopupView popup = Prefab.Build<PopupView>();
+            yes = popup.Get<Button>("yesButton");
+            no = popup.Get<Button>("noButton");
+            message = popup.Get<TextMeshProUGUI>("message");
+            popup.gameObject.SetActive(true);
             return popup;
         }
 
@@ -112,7 +104,7 @@ namespace Game.Tests
 
             popup.Prepare(new PopupViewData { popupType = PopupType.dialog });
             popup.Show(b => answers.Add("answer " + b), () => answers.Add("cancel"));
-            no.OnPointerClick(null);
+            no.Click();
             Assert.False(popup.gameObject.activeSelf);
 
             popup.Show(b => answers.Add("answer " + b), () => answers.Add("cancel"));
@@ -125,18 +117,17 @@ namespace Game.Tests
         public void The_input_popup_submits_its_field_text()
         {
             BootServices();
-            GameObject go = Inactive("input popup");
-            PopupInputView popup = go.AddComponent<PopupInputView>();
-            Button validate = Set(popup, "validateButton", NewButton("ok", go.transform));
-            TMP_InputField field = Set(popup, "inputField", new GameObject("field").AddComponent<TMP_InputField>());
+            PopupInputView popup = Prefab.Build<PopupInputView>();
+            Button validate = popup.Get<Button>("validateButton");
+            TMP_InputField field = popup.Get<TMP_InputField>("inputField");
             field.placeholder = new GameObject("placeholder").AddComponent<TextMeshProUGUI>();
-            go.SetActive(true);
+            popup.gameObject.SetActive(true);
 
             string submitted = null;
             popup.Prepare(new InputPopupViewData { placeholder = "Name" });
             popup.Show(s => submitted = s, null);
             field.text = "Bob";
-            validate.OnPointerClick(null);
+            validate.Click();
             Assert.Equal("Bob", submitted);
             Assert.Equal("Name", ((TextMeshProUGUI)field.placeholder).text);
         }
