@@ -172,6 +172,7 @@ namespace UnityEngine.SceneManagement
                     if (l.mode == LoadSceneMode.Single || active == null || !active.loaded) active = data;
                 }
                 l.op.Complete();
+                Debug.Log("Scene '" + l.name + "' loaded (" + l.mode + ")");
                 sceneLoaded?.Invoke(data.Handle, l.mode);
             }
         }
