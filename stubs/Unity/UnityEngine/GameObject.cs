@@ -177,6 +177,7 @@ namespace UnityEngine
             transform.SetParent(null, false);
             sceneData?.roots.Remove(this);
             sceneData = null;
+            components[0].destroyed = true;
             base.DestroyNow();
         }
 
