@@ -24,8 +24,7 @@ namespace quarefen.jalrolix.commons.ui
                 return '\0';
             }
 
-            // Compares the length before the new digit, so up to maxDigit + 1 digits can be typed.
-            if (text.Length > maxDigit)
+            if (text.Length >= maxDigit)
             {
                 Debug.Log("INT VALIDATOR :: MAX DIGIT COUNT");
                 return '\0';
