@@ -297,6 +297,7 @@ namespace Game.Tests
             Type(Current, ("firstNameField", "Tom"), ("lastNameField", "Petit"));
             Confirm();
             ParentStep parent = Assert.IsType<ParentStep>(Current);
+            Assert.False(Await<bool>(cb => Service<SubscriptionService>().IsLoginUsed("kiddo", cb)));
             Type(parent, ("parentMail", "parent@example.com"));
             Confirm();
             Assert.True(Shown("toggleError"));

@@ -25,6 +25,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
             FrameLoop.Reset();
             Resources.UnloadAll();
+            Kilogger.LoadConfig();
             Application.logMessageReceived += (condition, stack, type) =>
             {
                 log.Add(condition);

@@ -24,13 +24,11 @@ namespace Game.Tests
             Kilogger.Fatal("fatal message");
             Assert.DoesNotContain("warn message", log);
             Assert.Contains("fatal message", log);
-            Kilogger.LoadConfig();
         }
 
         [Fact]
         public void Engine_logs_are_redirected_once_and_filtered_by_level()
         {
-            Kilogger.LoadConfig();
             var console = new StringWriter();
             TextWriter previous = Console.Out;
             Console.SetOut(console);
