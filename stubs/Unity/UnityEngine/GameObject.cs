@@ -102,6 +102,7 @@ namespace UnityEngine
                 foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (required != null && GetComponent(required) == null) AddComponent(required);
             Component c = (Component)Activator.CreateInstance(type, true);
+            SerializedFields.FillNulls(c, 0);
             Attach(c);
             if (activeInHierarchy) Lifecycle.Added(c);
             return c;

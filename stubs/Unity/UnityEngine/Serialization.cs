@@ -228,6 +228,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedFields.FillNulls(so, 0);
             so.name = "";
             return so;
         }
