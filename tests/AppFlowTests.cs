@@ -12,7 +12,6 @@ using quarefen.jalrolix.login;
 using quarefen.jalrolix.login.ui;
 using quarefen.jalrolix.services;
 using quarefen.jalrolix.services.models;
-using quarefen.management.game;
 using quarefen.scenesmanagement;
 using quarefen.VSS.defaults;
 using TMPro;
@@ -86,12 +85,8 @@ namespace Game.Tests
         /// <summary>The boot scene's ApplicationManager, as the player creates it; runs until the login form is shown.</summary>
         protected void BootToLogin()
         {
-            GameObject go = Inactive("ApplicationManager");
-            ApplicationManager manager = go.AddComponent<ApplicationManager>();
-            Resources.Populate(manager, "application_manager");
-            go.AddComponent<ApplicationCloseHandler>();
-            manager.OnStateChange += (from, to) => states.Add(to);
-            go.SetActive(true);
+            Program.Boot();
+            App.OnStateChange += (from, to) => states.Add(to);
             Run(() => loginView && loginView.Get<Action<LoginFormData>>("onSubmit") != null);
         }
 
