@@ -13,7 +13,6 @@ using quarefen.jalrolix.main;
 using quarefen.jalrolix.main.ui;
 using quarefen.jalrolix.services;
 using quarefen.jalrolix.ui;
-using quarefen.management.game;
 using quarefen.scenesmanagement;
 using quarefen.VSS;
 using quarefen.VSS.defaults;
@@ -196,11 +195,8 @@ namespace Game.Tests
         protected void BootMenu(bool demo = false)
         {
             if (!demo) Xunit.Assert.True(Login());
-            GameObject go = Inactive("ApplicationManager");
-            app = go.AddComponent<ApplicationManager>();
-            Resources.Populate(app, "application_manager");
-            go.AddComponent<ApplicationCloseHandler>();
-            go.SetActive(true);
+            Program.Boot();
+            app = ApplicationManager.Instance;
             if (demo)
             {
                 Run(() => app.CurrentState == ApplicationState.Login);

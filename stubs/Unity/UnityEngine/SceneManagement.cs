@@ -173,7 +173,11 @@ namespace UnityEngine.SceneManagement
                 }
                 l.op.Complete();
                 Debug.Log("Scene '" + l.name + "' loaded (" + l.mode + ")");
-                sceneLoaded?.Invoke(data.Handle, l.mode);
+                if (sceneLoaded != null)
+                    foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+                    {
+                        try { handler(data.Handle, l.mode); } catch (Exception e) { Debug.LogException(e); }
+                    }
             }
         }
 
