@@ -451,6 +451,7 @@ namespace quarefen.jalrolix.game.ui
             StackUI stack = GetStack(targetStack);
             stack.EnableBonus(commons.models.Bonus.Revive);
             stack.UpdateCardCount(stack.CardCount + 1);
+            graveyard.RemoveDelta(deltas[deltaId]);
             deltas[deltaId].Revive(stack, deltasParent, currentColor, callback);
         }
     }

@@ -260,9 +260,8 @@ namespace quarefen.jalrolix.game.ui
         }
 
         /// <summary>
-        /// The first field is given the current player's colours and the second field the other
-        /// player's, whichever player is current. The popup hides and the callback runs only when
-        /// the first field's left stack finishes.
+        /// Each field is given its own player's colours, whichever player is current. The popup
+        /// hides and the callback runs only when the first field's left stack finishes.
         /// </summary>
         public void ColorResultion(rules.GameData game, Action callback)
         {
@@ -279,13 +278,13 @@ namespace quarefen.jalrolix.game.ui
             otherPlayer.Add(rules.DeltaStack.MiddleStack, game.OtherPlayer(game.currentPlayerId)[rules.DeltaStack.MiddleStack].delta.Front.Color);
             otherPlayer.Add(rules.DeltaStack.RightStack, game.OtherPlayer(game.currentPlayerId)[rules.DeltaStack.RightStack].delta.Front.Color);
 
-            firstPlayerGameField.ColorResolution(currentPlayer, () => 
+            firstPlayerGameField.ColorResolution(IsFirstPlayer(game.currentPlayerId) ? currentPlayer : otherPlayer, () => 
             {
                 gamePopup.Hide();
                 callback?.Invoke(); 
             });
 
-            secondPlayerGameField.ColorResolution(otherPlayer, null);
+            secondPlayerGameField.ColorResolution(IsFirstPlayer(game.currentPlayerId) ? otherPlayer : currentPlayer, null);
         }
 
         /// <summary>
