@@ -12,6 +12,7 @@ using quarefen.jalrolix.game.ui;
 using quarefen.jalrolix.services;
 using quarefen.jalrolix.ui;
 using quarefen.management.game;
+using quarefen.scenesmanagement;
 using quarefen.VSS;
 using quarefen.VSS.defaults;
 using TMPro;
@@ -197,7 +198,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>The game's scenes as GameAppState loads them (scene names from game_app_state.json), and the game state object.</summary>
+    /// <summary>The game's scenes as GameAppState loads them, and the game state object.</summary>
     public class GameScenes
     {
         public MapView map;
@@ -223,7 +224,9 @@ namespace Game.Tests
         {
             state = Prefab.Build<GameAppState>();
             state.gameObject.AddComponent<ApplicationCloseHandler>();
-            Resources.Populate(state, "game_app_state");
+            state.Set("deltas", Resources.LoadAsset<Deltas>("deltas"));
+            foreach (var (field, scene) in new[] { ("uiUtilsScene", "UIUtils"), ("mapScene", "Map"), ("selectDeckScene", "SelectDeck"), ("gameGraphicScene", "GameGraphic"), ("gameUIScene", "GameUI"), ("EndGameScene", "EndGame"), ("tutoScene", "Tuto") })
+                state.Set(field, new SceneStruct { sceneName = scene });
             state.gameObject.SetActive(true);
             return state;
         }
