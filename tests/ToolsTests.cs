@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using quarefen.localization;
 using quarefen.permissions;
+using quarefen.talvetia.commons;
+using quarefen.tools.platfomspecific;
 using quarefen.tools;
 using quarefen.tools.animation;
 using quarefen.tools.ui;
@@ -134,6 +137,42 @@ namespace Game.Tests
             Assert.Equal(new[] { false, true }, answers);
             Assert.True(permissions.GetPermissionStatus(PermissionType.Camera));
             Assert.Equal("android.permission.CAMERA", AndroidDevice.askedPermissions[^1]);
+        }
+
+        [Fact]
+        public void Platform_visibility_language_and_connectivity_tools_follow_their_settings()
+        {
+            GameObject shown = Inactive("android only");
+            shown.AddComponent<PlatformSpecificEnable>().Set("isEnabled", new List<PlatformSpecificBool> { new PlatformSpecificBool { platform = RuntimePlatform.Android, isOn = false } });
+            GameObject other = Inactive("default");
+            other.AddComponent<PlatformSpecificEnable>().Set("defaultIsEnabled", true);
+            shown.SetActive(true);
+            other.SetActive(true);
+            Assert.False(shown.activeSelf);
+            Assert.True(other.activeSelf);
+
+            GameObject meshes = Inactive("meshes");
+            Renderer a = new GameObject("a").AddComponent<Renderer>(), b = new GameObject("b").AddComponent<Renderer>();
+            VisibilitySwitch visibility = meshes.AddComponent<VisibilitySwitch>();
+            visibility.meshs = new List<VisibilitySwitch.MeshVisibility> { new VisibilitySwitch.MeshVisibility { targetRenderer = a, hiddenOnAwake = true }, new VisibilitySwitch.MeshVisibility { targetRenderer = b } };
+            meshes.SetActive(true);
+            visibility.SwitchVisibility();
+            Assert.Equal((true, false), (a.enabled, b.enabled));
+
+            BootServices();
+            var language = Services.Instance.GetService<LocalizationServiceGeneric<SystemLanguage>>();
+            bool loaded = false;
+            language.LoadLanguage(SystemLanguage.German, () => loaded = true);
+            Assert.True(loaded);
+            language.CurrentLanguage = SystemLanguage.French;
+            Assert.Equal(SystemLanguage.French, language.CurrentLanguage);
+
+            var statuses = new List<bool>();
+            var checker = new GameObject("connectivity").AddComponent<InternetConnectivityChecker>();
+            checker.OnConnectionStatusChanged += statuses.Add;
+            FrameLoop.Step();
+            Assert.Equal(new[] { checker.IsConnectedToInternet }, statuses);
+            Assert.Same(checker, InternetConnectivityChecker.Instance);
         }
     }
 }
