@@ -12,7 +12,6 @@ using quarefen.jalrolix.login;
 using quarefen.jalrolix.login.ui;
 using quarefen.jalrolix.services;
 using quarefen.jalrolix.services.models;
-using quarefen.scenesmanagement;
 using quarefen.VSS.defaults;
 using TMPro;
 using UnityEngine;
@@ -39,7 +38,7 @@ namespace Game.Tests
 
         protected AppFlowTest()
         {
-            Scene("Login", () => Scenes(new GameObject("LoginState").AddComponent<LoginState>(),
+            Scene("Login", () => new GameObject("LoginState").AddComponent<LoginState>().SetScenes(
                 ("uiMain", "UIUtils"), ("popupScene", "LoginPopup"), ("loginViewScene", "LoginView"), ("registerViewScene", "Register")));
             Scene("UIUtils", () =>
             {
@@ -61,7 +60,7 @@ namespace Game.Tests
                 registerView.Set("steps", new List<RegistrationFormStep> { Step<RegisterFirstStep>(), Step<NameStep>(), Step<ParentStep>() });
                 registerView.gameObject.SetActive(true);
             });
-            Scene("Initiation", () => Scenes(new GameObject("InitiationState").AddComponent<InitiationState>(),
+            Scene("Initiation", () => new GameObject("InitiationState").AddComponent<InitiationState>().SetScenes(
                 ("uiUtils", "UIUtils"), ("initiationViewScene", "InitiationView")));
             Scene("InitiationView", () =>
             {
@@ -72,11 +71,6 @@ namespace Game.Tests
         }
 
         static void Scene(string name, Action build) { SceneManager.SetSceneBuilder(name, s => build()); }
-
-        static void Scenes(Component state, params (string field, string scene)[] scenes)
-        {
-            foreach (var (field, scene) in scenes) state.Set(field, new SceneStruct { sceneName = scene });
-        }
 
         static Transform Canvas() { return new GameObject("Canvas").AddComponent<Canvas>().transform; }
 

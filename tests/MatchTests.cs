@@ -12,7 +12,6 @@ using quarefen.jalrolix.game.ui;
 using quarefen.jalrolix.services;
 using quarefen.jalrolix.ui;
 using quarefen.management.game;
-using quarefen.scenesmanagement;
 using quarefen.VSS;
 using quarefen.VSS.defaults;
 using TMPro;
@@ -225,8 +224,7 @@ namespace Game.Tests
             state = Prefab.Build<GameAppState>();
             state.gameObject.AddComponent<ApplicationCloseHandler>();
             state.Set("deltas", Resources.LoadAsset<Deltas>("deltas"));
-            foreach (var (field, scene) in new[] { ("uiUtilsScene", "UIUtils"), ("mapScene", "Map"), ("selectDeckScene", "SelectDeck"), ("gameGraphicScene", "GameGraphic"), ("gameUIScene", "GameUI"), ("EndGameScene", "EndGame"), ("tutoScene", "Tuto") })
-                state.Set(field, new SceneStruct { sceneName = scene });
+            state.SetScenes(("uiUtilsScene", "UIUtils"), ("mapScene", "Map"), ("selectDeckScene", "SelectDeck"), ("gameGraphicScene", "GameGraphic"), ("gameUIScene", "GameUI"), ("EndGameScene", "EndGame"), ("tutoScene", "Tuto"));
             state.gameObject.SetActive(true);
             return state;
         }

@@ -13,7 +13,6 @@ using quarefen.jalrolix.main;
 using quarefen.jalrolix.main.ui;
 using quarefen.jalrolix.services;
 using quarefen.jalrolix.ui;
-using quarefen.scenesmanagement;
 using quarefen.VSS;
 using quarefen.VSS.defaults;
 using TBEasyWebCam;
@@ -57,7 +56,7 @@ namespace Game.Tests
         protected MenuTest()
         {
             Scene("UIUtils", () => Finish(Prefab.Build<UtilsManager>()));
-            Scene("Menu", () => menu = Finish(Scenes(Prefab.Build<MainMenuState>(), "menuSections", "MenuSections", "play", "Play", "recon", "Recon", "deltas", "Deltas", "quests", "Quests", "shop", "Shop", "tuto", "Tuto")));
+            Scene("Menu", () => menu = Finish(Prefab.Build<MainMenuState>().SetScenes(("menuSectionsScene", "MenuSections"), ("playScene", "Play"), ("reconScene", "Recon"), ("deltasScene", "Deltas"), ("questsScene", "Quests"), ("shopScene", "Shop"), ("tutoScene", "Tuto"))));
             Scene("MenuSections", () =>
             {
                 sections = Prefab.Build<MenuSectionView>();
@@ -66,7 +65,7 @@ namespace Game.Tests
             });
             Scene("Play", () =>
             {
-                play = Scenes(Prefab.Build<PlayView>(), "settings", "Settings", "leaderboard", "Leaderboard", "story", "Story");
+                play = Prefab.Build<PlayView>().SetScenes(("settingsScene", "Settings"), ("leaderboardScene", "Leaderboard"), ("storyScene", "Story"));
                 play.Get<Button>("quitDemoModeButton").transform.SetParent(Child(play, "demoBar"), false);
                 Finish(play);
             });
@@ -116,7 +115,7 @@ namespace Game.Tests
                 Child(tuto, "blinker").gameObject.AddComponent<Blinker>().gameObject.AddComponent<Image>();
                 Finish(tuto);
             });
-            Scene("Deck", () => Finish(Scenes(Prefab.Build<DeckAppState>(), "deckEditor", "DeckEditor", "collection", "CollectionPicker", "uiUtils", "UIUtils", "tuto", "Tuto")));
+            Scene("Deck", () => Finish(Prefab.Build<DeckAppState>().SetScenes(("deckEditorScene", "DeckEditor"), ("collectionScene", "CollectionPicker"), ("uiUtilsScene", "UIUtils"), ("tutoScene", "Tuto"))));
             Scene("DeckEditor", () =>
             {
                 editor = Prefab.Build<DeckEditorView>();
@@ -141,12 +140,6 @@ namespace Game.Tests
         static void Scene(string name, Action build) { SceneManager.SetSceneBuilder(name, s => build()); }
 
         /// <summary>Names the scenes a state's serialized scene fields hold: field prefix (+ "Scene"), scene name, ...</summary>
-        static T Scenes<T>(T state, params string[] pairs) where T : Component
-        {
-            for (int i = 0; i < pairs.Length; i += 2) state.Set(pairs[i] + "Scene", new SceneStruct { sceneName = pairs[i + 1] });
-            return state;
-        }
-
         static Transform Child(Component parent, string name)
         {
             var go = new GameObject(name);
