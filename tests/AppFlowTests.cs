@@ -201,14 +201,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Onboarding_sends_avatar_and_clan_then_retrieves_the_profile()
+        public void Onboarding_sends_avatar_and_clan_then_retrieves_the_profile_retrying_when_the_server_is_down()
         {
+            const string question = "Une erreur est survenue, voulez vous réessayer ?";
             BootToLogin();
             LogIn("newbie", "secret123");
             Run(() => initiationView && initiationView.Get<AvatarStep>("avatarStep").Get<Action<InitiationFormData>>("OnSubmit") != null);
+            RESTService rest = Service<RESTService>();
+            Uri api = rest.Get<Uri>("apiBaseUri");
+            rest.Set("apiBaseUri", new Uri("http://127.0.0.1:1/"));
             initiationView.Get<AvatarStep>("avatarStep").Get<Button>("avatarFemaleButton").Click();
             initiationView.Get<ClanStep>("clanStep").Get<Button>("redClanButton").Click();
+            Run(() => ShownPopup(question));
+            Assert.Null(ShownPopup("Merci de patienter"));
+            rest.Set("apiBaseUri", api);
+            ShownPopup(question).Get<Button>("yesButton").Click();
             RunTo(ApplicationState.Menu, "Menu");
+            Assert.Contains(ApplicationState.DataRetrieve, states);
             Assert.Equal((HubyClan.red, "femme"), (Profile.clan.hubyClan, Profile.avatar.name));
             Assert.Empty(exceptions);
         }

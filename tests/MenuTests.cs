@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using quarefen.jalrolix.commons.models;
 using quarefen.jalrolix.commons.ui;
 using quarefen.jalrolix.main.ui;
 using quarefen.jalrolix.services;
@@ -80,6 +81,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "6 Emma" }, Rows(board));
             Assert.False(around.gameObject.activeSelf);
             Assert.False(leaderboard.Get<Toggle>("allToggle").isOn);
+
+            Assert.True(Login("Gaelle"));
+            leaderboard.Get<Toggle>("allToggle").Click();
+            Leaderboards head = Await<Leaderboards>(Service<LeaderboardService>().GetLeaderboards);
+            leaderboard.Get<HandleAround>("aroundHandler").UpdateAround(head.global.around);
+            Assert.Equal(new[] { "1 Gaelle", "2 Chloe" }, Rows(around));
             Assert.Empty(exceptions);
         }
 

@@ -196,24 +196,24 @@ public static class GameServer
 
     /// <summary>
     /// Top 10 of the ranking plus the players around "me". previous/next are never null (the
-    /// client reads them unchecked): at either end of the board they repeat "me".
+    /// client reads them unchecked): at either end of the board they are an empty object, a
+    /// neighbour with no pseudo, which the client treats as absent.
     /// </summary>
     private static object LeaderboardJson(List<User> ranking, User me)
     {
         var top = ranking.Take(10).Select((u, i) => PublicProfileJson(u, i + 1)).ToList();
         int index = ranking.IndexOf(me);
-        object meJson, previous, next;
+        object meJson, previous, next = new { };
         if (index < 0)
         {
             meJson = PublicProfileJson(me, ranking.Count + 1);
-            previous = ranking.Count > 0 ? PublicProfileJson(ranking[^1], ranking.Count) : meJson;
-            next = meJson;
+            previous = ranking.Count > 0 ? PublicProfileJson(ranking[^1], ranking.Count) : new { };
         }
         else
         {
             meJson = PublicProfileJson(me, index + 1);
-            previous = index > 0 ? PublicProfileJson(ranking[index - 1], index) : meJson;
-            next = index + 1 < ranking.Count ? PublicProfileJson(ranking[index + 1], index + 2) : meJson;
+            previous = index > 0 ? PublicProfileJson(ranking[index - 1], index) : new { };
+            if (index + 1 < ranking.Count) next = PublicProfileJson(ranking[index + 1], index + 2);
         }
         return new { top, aroundMe = new { previous, me = meJson, next } };
     }

@@ -85,7 +85,7 @@ namespace quarefen.jalrolix.initiation {
             // On failure the player can retry with the same data. Declining or closing the popup
             // returns to login.
             initiationService.SendInitiationData(data, result => {
-                if (!result.success) {
+                if (result == null || !result.success) {
                     loader.Hide();
                     errorPopup.Show(retry => {
                         if (retry) {
