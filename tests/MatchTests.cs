@@ -357,6 +357,8 @@ namespace Game.Tests
             Assert.Equal("Défaite", view.Get<TextMeshProUGUI>("resultText").text);
             Assert.False(view.Get<GameObject>("loader").activeSelf);
             Assert.False(view.Get<GameObject>("trophyParent").activeSelf);
+            Assert.True(view.Get<GameObject>("deckParent").activeSelf);                   // the deck shows in place of a trophy
+            Assert.Equal("Deck vaincu", view.Get<TextMeshProUGUI>("deckTitle").text);
             Assert.Equal(2, Await<int>(cb => Service<BossService>().GetProgression(cb)));
             Assert.Empty(exceptions);
         }

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using quarefen.jalrolix.commons;
 using quarefen.jalrolix.commons.models;
 using quarefen.jalrolix.initiation.ui;
@@ -29,6 +33,7 @@ namespace Game.Tests
             Assert.NotEqual(first, Service<RESTService>().Token.refresh_token);
 
             Await<bool>(cb => Service<RESTService>().Logout(() => cb(true)));
+            Assert.False(Service<RESTService>().IsAuthenticated);
             Assert.False(Await<bool>(cb => Service<RESTService>().Authenticate(cb)));
         }
 
@@ -47,6 +52,15 @@ namespace Game.Tests
             Assert.All(profile.collection.Deltas, d => Assert.NotNull(d.Front));
             Assert.Equal(new[] { "Premier deck", "Deck du tournoi" }, profile.decks.Select(d => d.name));
             Assert.All(profile.decks[0].Deltas, d => Assert.NotNull(d.Back));
+
+            // a host whose accept queue is full never answers the connection: the connect timeout fails the call
+            var quiet = new TcpListener(IPAddress.Loopback, 0);
+            quiet.Start(0);
+            using var queued = new TcpClient("127.0.0.1", ((IPEndPoint)quiet.LocalEndpoint).Port);
+            Services.Instance.GetServiceData<RESTData>().connectionTimeout = 1;
+            Service<RESTService>().Set("apiBaseUri", new Uri("http://" + quiet.LocalEndpoint + "/"));
+            Assert.False(Await<bool>(cb => Service<ProfileService>().GetProfile(cb, false)));
+            quiet.Stop();
         }
 
         [Fact]
@@ -146,6 +160,13 @@ namespace Game.Tests
             Assert.True(ok);
             Assert.Equal(3, trophy.id);
             Assert.Equal(2, Await<int>(bosses.GetProgression));
+
+            // a trophy whose obtention date is missing is still reported
+            var reply = new BossService.REST_BossUpdateResult { success = "true", trophy = new REST_Trophy { Utilisateurstrophee_trophee_id = 3 } };
+            (bool, Trophy) answer = default;
+            typeof(BossService).GetMethod("OnRequestResult", BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(Action<bool, Trophy>), typeof(bool), reply.GetType(), typeof(REST_Error) })
+                .Invoke(bosses, new object[] { (Action<bool, Trophy>)((a, b) => answer = (a, b)), true, reply, null });
+            Assert.Equal((true, 3), (answer.Item1, answer.Item2?.id));
         }
 
         [Fact]
@@ -176,7 +197,19 @@ namespace Game.Tests
                 birthdate = DateTime.Now.AddYears(-10), parentalMail = "parent@mail.example"
             };
             Assert.True(form.NeedParentalAuth);
+            // an answer with HTTP success but no success flag is a refusal
+            var data = Services.Instance.GetServiceData<SubscriptionServiceData>();
+            string uri = data.subscribeUri;
+            data.subscribeUri = data.isMailUsedUri;
+            Assert.False(Await<bool, REST_Error>(cb => subscription.Subscribe(form, cb)).Item1);
+            data.subscribeUri = uri;
+
+            // the birthdate goes out as dd/MM/yyyy whatever the device's date separator
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            CultureInfo.CurrentCulture.DateTimeFormat.DateSeparator = ".";
             var (ok, error) = Await<bool, REST_Error>(cb => subscription.Subscribe(form, cb));
+            CultureInfo.CurrentCulture = culture;
             Assert.True(ok, error?.error_description);
             Assert.True(Await<bool>(cb => subscription.IsMailUsed("nouveau@mail.example", cb)));
             Assert.True(Login("nouveau@mail.example", "motdepasse1"));

@@ -70,13 +70,17 @@ namespace quarefen.jalrolix.game
 		private void Start()
 		{
 			// Only runs when no ApplicationManager exists, so this object bootstraps itself as a
-			// standalone session; otherwise the owner is expected to call Load. DontDestroyOnLoad
-			// keeps it alive through the Single-mode scene load below.
+			// standalone session; otherwise the owner is expected to call Load, and the resume
+			// handler, which uses the ApplicationManager, is registered. DontDestroyOnLoad keeps it
+			// alive through the Single-mode scene load below.
 			if (ApplicationManager.Instance == null)
 			{
-				ApplicationCloseHandler.Instance.OnPause += OnApplicationPaused;
 				DontDestroyOnLoad(this.gameObject);
 				Load(null, false);
+			}
+			else
+			{
+				ApplicationCloseHandler.Instance.OnPause += OnApplicationPaused;
 			}
 		}
 

@@ -94,11 +94,11 @@ namespace quarefen.jalrolix.services
         private void OnRequestResult(Action<int> callback, bool success, REST_BossProgression result,
             REST_Error error)
         {
-            // Progress falls back to 1 when the request fails or returns nothing, so callers
-            // always get a value and the failure flag and error are ignored.
+            // Progress falls back to 1 when the request fails, returns nothing or a value that is
+            // not a number, so callers always get a value and the failure flag and error are ignored.
             var progress = 1;
-            if (result != null)
-                Int32.TryParse(result.utilisateur_current_boss, out progress);
+            if (result != null && !Int32.TryParse(result.utilisateur_current_boss, out progress))
+                progress = 1;
 
             callback?.Invoke(progress);
         }
@@ -298,10 +298,10 @@ namespace quarefen.jalrolix.services
                 trophy.description = result.trophy.UtilisateursTropheeMessage;
                 // A points value that does not parse leaves points at 0.
                 Int32.TryParse(result.trophy.UtilisateursTropheePoints, out trophy.points);
-                // ParseExact throws on a date that does not match this exact invariant format,
-                // which would skip the callback entirely.
-                trophy.obtentionDate = DateTime.ParseExact(result.trophy.Utilisateurstrophee_obtention, "yyyy-MM-dd HH:mm:ss",
-                    System.Globalization.CultureInfo.InvariantCulture);
+                // A date that is missing or not in this exact invariant format leaves obtentionDate
+                // at its default.
+                DateTime.TryParseExact(result.trophy.Utilisateurstrophee_obtention, "yyyy-MM-dd HH:mm:ss",
+                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out trophy.obtentionDate);
             }
 
             callback?.Invoke(true, trophy);

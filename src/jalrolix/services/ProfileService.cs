@@ -162,9 +162,9 @@ namespace quarefen.jalrolix.services
                     trophy.title = rTrophy.UtilisateursTropheeTitre;
                     trophy.description = rTrophy.UtilisateursTropheeMessage;
                     int.TryParse(rTrophy.UtilisateursTropheePoints, out trophy.points);
-                    // Throws FormatException if the date is not exactly "yyyy-MM-dd HH:mm:ss",
-                    // e.g. "2020-01-05 14:03:00", which aborts the whole profile update.
-                    trophy.obtentionDate = DateTime.ParseExact(rTrophy.Utilisateurstrophee_obtention, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    // A date that is not exactly "yyyy-MM-dd HH:mm:ss", e.g. "2020-01-05 14:03:00",
+                    // leaves obtentionDate at its default.
+                    DateTime.TryParseExact(rTrophy.Utilisateurstrophee_obtention, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out trophy.obtentionDate);
                     profile.trophies.Add(trophy);
                 }
             }

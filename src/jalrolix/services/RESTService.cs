@@ -190,11 +190,11 @@ namespace quarefen.jalrolix.services
         }
 
         /// <summary>
-        /// Removes only the saved file; the token held in memory stays set, so IsAuthenticated can
-        /// remain true afterwards.
+        /// Drops the token held in memory and removes the saved file.
         /// </summary>
         public void Logout(Action callback)
         {
+            token = null;
             DeleteToken(callback);
         }
 
@@ -341,6 +341,7 @@ namespace quarefen.jalrolix.services
                     Kilogger.Error(localError);
                     ErrorCallback(req, resp, cb, localError);
                     return;
+                case HTTPRequestStates.ConnectionTimedOut:
                 case HTTPRequestStates.TimedOut:
                     localError = "REST SERVICE :: REQUEST TIMED OUT";
                     Kilogger.Error(localError);
@@ -442,8 +443,7 @@ namespace quarefen.jalrolix.services
 
                 Kilogger.Error(serverError);
 
-                // Unlike OnRequestResponse, cb is called here without a null check.
-                cb(false, default(T), serverError);
+                cb?.Invoke(false, default(T), serverError);
             }
             else
             {
@@ -456,7 +456,7 @@ namespace quarefen.jalrolix.services
                 };
                 Kilogger.Error(error);
 
-                cb(false, default(T), error);
+                cb?.Invoke(false, default(T), error);
             }
         }
 

@@ -127,8 +127,8 @@ namespace quarefen.jalrolix.services
                     trophy.title = rTrophy.UtilisateursTropheeTitre;
                     trophy.description = rTrophy.UtilisateursTropheeMessage;
                     int.TryParse(rTrophy.UtilisateursTropheePoints, out trophy.points);
-                    // Same strict date format as the profile trophies; a mismatch throws.
-                    trophy.obtentionDate = DateTime.ParseExact(rTrophy.Utilisateurstrophee_obtention, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    // Same strict date format as the profile trophies; a mismatch leaves the default.
+                    DateTime.TryParseExact(rTrophy.Utilisateurstrophee_obtention, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out trophy.obtentionDate);
                     rResult.trophies.Add(trophy);
                 }
             }

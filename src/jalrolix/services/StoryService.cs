@@ -157,6 +157,7 @@ namespace quarefen.jalrolix.services
                     callback(story);
                 }
             }
+            www.Dispose();
         }
     }
 }

@@ -177,7 +177,7 @@ namespace quarefen.jalrolix.services
                 mail = registerFormData.mail,
                 pseudo = registerFormData.login,
                 password = registerFormData.password,
-                birthdate = registerFormData.birthdate.ToString("dd/MM/yyyy"),
+                birthdate = registerFormData.birthdate.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture),
                 mail_parents = registerFormData.parentalMail == string.Empty ? "parent@parent.example" : registerFormData.parentalMail,
                 parental_auth = registerFormData.NeedParentalAuth ? "1" : "0"
             };
@@ -191,8 +191,7 @@ namespace quarefen.jalrolix.services
         }
 
         /// <summary>
-        /// The response's success flag is not read; only transport and HTTP success decide the
-        /// result.
+        /// A response whose success flag is false is a refusal, with its description as the error.
         /// </summary>
         private void OnSubscribeResponse(Action<bool, REST_Error> callback
             , bool success
@@ -200,9 +199,9 @@ namespace quarefen.jalrolix.services
             , REST_Error error)
         {
             Debug.Log("SUBSCRIPTION SERVICE :: ON SUBSCRIBE RESPONSE");
-            if (!success)
+            if (!success || !response.success)
             {
-                callback(false, error);
+                callback(false, error ?? new REST_Error { error_description = response.error_description });
                 return;
             }
 

@@ -648,6 +648,11 @@ namespace quarefen.jalrolix.game.rules {
                 return false;
             }
 
+            if (game.currentPlayerId != colorEvent.playerId) {
+                Kilogger.Error($"RULES ENGINE :: THIS IS NOT YOUR TURN");
+                return false;
+            }
+
             game.currentColor = colorEvent.newColor;
             game.currentState = GameState.Attack;
             game.currentPlayerId = game.nextAttackingPlayer;

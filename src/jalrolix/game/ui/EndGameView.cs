@@ -139,6 +139,7 @@ namespace quarefen.jalrolix.game.ui
             }
             else
             {
+                deckParent.SetActive(true);
                 loader.SetActive(false);
             }
         }

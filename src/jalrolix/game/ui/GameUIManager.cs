@@ -26,8 +26,8 @@ namespace quarefen.jalrolix.game.ui
         [SerializeField] Button bonusHelp;
 
         /// <summary>
-        /// Sets up both fields and the coin for the toss. The rules button's listeners are cleared
-        /// first so repeated Init calls do not stack handlers.
+        /// Sets up both fields and the coin for the toss. The rules and quit buttons' listeners are
+        /// cleared first so repeated Init calls do not stack handlers.
         /// </summary>
         public void Init(PlayerSettings firstPlayer, PlayerSettings secondPlayer)
         {
@@ -40,8 +40,7 @@ namespace quarefen.jalrolix.game.ui
                 UtilsManager.Instance.ShowRules();
             });
             quitDemoButton.transform.parent.gameObject.SetActive(true);
-            // This listener is added without clearing, so each Init adds another handler to the
-            // quit button.
+            quitDemoButton.onClick.RemoveAllListeners();
             quitDemoButton.onClick.AddListener(() =>
             {
                 VSS.defaults.PopupView popup = UtilsManager.Instance.CreatePopup();

@@ -112,6 +112,7 @@ namespace quarefen.jalrolix.game.ui.tuto
             // longer be reached through it.
             showBattlesSequence = DOTween.Sequence();    
             
+            showBattlesSequence.AppendInterval(.5f);
             showBattlesSequence.Join(leftArrow.DOFade(1, 0.3f));
             showBattlesSequence.AppendInterval(.5f);
             showBattlesSequence.Join(leftArrow.DOFade(0, 0.3f));
