@@ -1,6 +1,7 @@
 using System.Linq;
 using quarefen.jalrolix.commons.ui;
 using quarefen.jalrolix.decks.ui;
+using quarefen.jalrolix.main.ui;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -40,6 +41,13 @@ namespace Game.Tests
             zoom.Get<Button>("hideButton").Click();
             FrameLoop.RunFor(0.5f);
             Assert.Equal(0f, zoom.Get<CanvasGroup>("group").alpha);
+
+            PlayerPrefs.SetInt(MenuTextKeys.collectionKey1, 1);
+            sections.Get<SectionButton>("deltaButton").GetComponent<Button>().Click();
+            foreach (string tab in new[] { "collectionButton", "decksButton", "decksButton", "collectionButton" }) deltas.Get<Button>(tab).Click();
+            Input.PressKey(KeyCode.Escape);
+            FrameLoop.RunFor(1f);
+            Assert.Equal(-1080f, deltas.GetComponentInChildren<SlidePanel>(true).transform.localPosition.x);
             Assert.Empty(exceptions);
         }
     }

@@ -3,6 +3,7 @@ using System.Linq;
 using quarefen.jalrolix.commons.models;
 using quarefen.jalrolix.commons.ui;
 using quarefen.jalrolix.decks.ui;
+using quarefen.management.game;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -91,6 +92,13 @@ namespace Game.Tests
             Assert.Equal(new int[12], Fronts(slots));
             for (int k = 0; k < 12; k++) Pick(slots[k], k + 1);
             Assert.Equal(Enumerable.Range(1, 12), Fronts(slots));
+            foreach (bool escape in new[] { true, false, true })
+            {
+                if (escape) { Input.PressKey(KeyCode.Escape); FrameLoop.Step(); }
+                else editor.Get<Button>("cancelButton").Click();
+                Assert.Equal("Tous les changements faits à ce deck seront perdus, Valider ?", PopupText);
+                Answer(false);
+            }
 
             editor.Get<Button>("renameButton").Click();
             RenamePanel rename = editor.Get<RenamePanel>("renamePanel");
@@ -124,6 +132,12 @@ namespace Game.Tests
             Assert.Equal("Impossible de sauvegarder ce deck car il n'est pas complet", PopupText);
             Answer(true);
             Assert.Equal(Enumerable.Range(12, 7), Pick(slots[11], 13));
+
+            ApplicationCloseHandler.Instance.SendMessage("OnApplicationPause", true);
+            Scanned("scan-001");
+            ApplicationCloseHandler.Instance.SendMessage("OnApplicationPause", false);
+            Run(() => PopupText == "Vous avez 2 nouveaux trophées, rendez-vous dans le menu principal, section challenges pour les admirer !");
+            Answer(true);
             Save();
             Answer(true);
             Run(MenuShown);

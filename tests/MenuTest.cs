@@ -56,7 +56,7 @@ namespace Game.Tests
         protected MenuTest()
         {
             Scene("UIUtils", () => Finish(Prefab.Build<UtilsManager>()));
-            Scene("Menu", () => menu = Finish(Prefab.Build<MainMenuState>().SetScenes(("menuSectionsScene", "MenuSections"), ("playScene", "Play"), ("reconScene", "Recon"), ("deltasScene", "Deltas"), ("questsScene", "Quests"), ("shopScene", "Shop"), ("tutoScene", "Tuto"))));
+            Scene("Menu", () => menu = Finish(Prefab.Build<MainMenuState>().SetScenes(("menuSectionsScene", "MenuSections"), ("playScene", "Play"), ("reconScene", "Recon"), ("deltasScene", "Deltas"), ("questsScene", "Quests"), ("shopScene", "Shop"), ("tutoScene", "Tuto"), ("uiUtilsScene", "UIUtils"))));
             Scene("MenuSections", () =>
             {
                 sections = Prefab.Build<MenuSectionView>();

@@ -4,7 +4,9 @@ using quarefen.jalrolix.commons.models;
 using quarefen.jalrolix.commons.ui;
 using quarefen.jalrolix.main.ui;
 using quarefen.jalrolix.services;
+using quarefen.management.game;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -19,6 +21,10 @@ namespace Game.Tests
         {
             Login();
             Scanned("scan-001");
+            LoadProfile(demo: true);
+            new GameObject("handler").AddComponent<ApplicationCloseHandler>();
+            SceneManager.LoadScene("Menu", LoadSceneMode.Additive);
+            Run(() => tuto && Text(tuto, "tutoText") == Service<TextGetterService>().GetText("profileKey1"));
             BootMenu();
 
             Assert.Equal("Vous avez 2 nouveaux trophées, rendez-vous dans le menu principal, section challenges pour les admirer !", PopupText);
@@ -61,6 +67,8 @@ namespace Game.Tests
         {
             BootMenu();
             play.Get<Button>("leaderboardButton").Click();
+            leaderboard.Get<Toggle>("clanToggle").Click();
+            leaderboard.Get<Toggle>("allToggle").Click();
             Run(() => !leaderboard.Get<GameObject>("loader").activeSelf);
             Transform board = leaderboard.Get<Transform>("leaderboardParent");
             Transform around = leaderboard.Get<HandleAround>("aroundHandler").transform;

@@ -47,11 +47,13 @@ namespace quarefen.jalrolix.decks {
 		#region manager functions
 		/// <summary>
 		/// Without an ApplicationManager the scene was opened on its own, so it starts itself with
-		/// an empty deck; otherwise StartState is expected from outside.
+		/// an empty deck; otherwise StartState is expected from outside, and the resume refresh,
+		/// which needs the ApplicationManager, is subscribed.
 		/// </summary>
 		public void Start() {
 			if (!ApplicationManager.Instance) {
 				this.StartState(new Deck() { name = "new deck" });
+			} else {
 				// Pause is only subscribed here, yet OnDestroy always unsubscribes; removing an
 				// absent handler from a C# event does nothing.
 				ApplicationCloseHandler.Instance.OnPause += this.OnApplicationPaused;

@@ -38,9 +38,10 @@ namespace quarefen.jalrolix.main
         {
             // Recreated on every load so sections from an earlier load are not kept.
             this.menuSections = new Dictionary<MenuSection, SlideView>();
-            // Without an ApplicationManager the UI utils scene is loaded in Single mode, since no
-            // other scene is there to keep.
-            ApplicationManager.Instance.LoadUIUtils(() =>
+            // Without an ApplicationManager the UI utils scene named here is loaded in Single mode,
+            // in place of the menu scene opened on its own.
+            Action<Action, UnityEngine.SceneManagement.LoadSceneMode> loadUIUtils = ApplicationManager.Instance != null ? ApplicationManager.Instance.LoadUIUtils : (callback, mode) => SceneLoader.Load(this.uiUtilsScene, callback, mode);
+            loadUIUtils(() =>
             {
                 ViewLoader.LoadAndPrepare<MenuSectionView>(this.menuSectionsScene, msv =>
                 {
@@ -231,6 +232,9 @@ namespace quarefen.jalrolix.main
 
         [SerializeField, Scene]
         private SceneStruct tutoScene;
+
+        [SerializeField, Scene]
+        private SceneStruct uiUtilsScene;
 
         #endregion
 

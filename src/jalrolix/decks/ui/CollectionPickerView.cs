@@ -76,7 +76,9 @@ namespace quarefen.jalrolix.decks.ui {
 		#endregion
 		#region private functions
 		void OnSelectDelta(DeltaUI delta){
-			// Hides without a callback, so onCancel is not fired on a pick.
+			// Pops the back mapping pushed on open, then hides without a callback, so onCancel is
+			// not fired on a pick.
+			Services.Instance.GetService<BackButtonService>().PopLast();
 			this.Hide(null);
 			this.onChooseDelta?.Invoke(delta.Delta);
 		}

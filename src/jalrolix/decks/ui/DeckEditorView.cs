@@ -260,6 +260,7 @@ namespace quarefen.jalrolix.decks.ui
 
         /// <summary>
         /// Demo profiles leave without a prompt; others must confirm before losing their changes.
+        /// The back mapping was consumed on the way here, so declining maps it again.
         /// </summary>
         void DiscardDeck()
         {
@@ -283,7 +284,11 @@ namespace quarefen.jalrolix.decks.ui
                     {
                         onCancel();
                     }
-                }, () => { });
+                    else
+                    {
+                        Services.Instance.GetService<BackButtonService>().MapBackButton(DiscardDeck);
+                    }
+                }, () => { Services.Instance.GetService<BackButtonService>().MapBackButton(DiscardDeck); });
             }
             
         }

@@ -49,8 +49,8 @@ namespace quarefen.jalrolix.main.ui
             collectionButton.onClick.AddListener(() =>
             {
                 // Drops the back mapping pushed by ShowDecks, since returning to the collection
-                // makes it obsolete.
-                Services.Instance.GetService<BackButtonService>().PopLast();
+                // makes it obsolete; with the collection already shown there is none.
+                if (decksPanel.gameObject.activeSelf) Services.Instance.GetService<BackButtonService>().PopLast();
                 ShowCollection();
             });
             decksButton.onClick.AddListener(() =>
@@ -103,8 +103,8 @@ namespace quarefen.jalrolix.main.ui
         private void ShowDecks()
         {
             // While the deck list is shown, back returns to the collection instead of leaving the
-            // view.
-            Services.Instance.GetService<BackButtonService>().MapBackButton(() =>
+            // view; the mapping is pushed once, when the list is first shown.
+            if (!decksPanel.gameObject.activeSelf) Services.Instance.GetService<BackButtonService>().MapBackButton(() =>
             {
                 ShowCollection();
             });

@@ -196,8 +196,7 @@ namespace quarefen.jalrolix.main.ui
         }
 
         /// <summary>
-        /// Expects lastLeaderboardRetrieved to be set; filter toggles call this before any fetch
-        /// has completed.
+        /// Before any fetch has completed only the filter is kept; the fetch then displays it.
         /// </summary>
         private void RefreshDisplay()
         {
@@ -205,6 +204,7 @@ namespace quarefen.jalrolix.main.ui
             // what a search result changed.
             searchField.text = string.Empty;
             filterGroup.allowSwitchOff = false;
+            if (lastLeaderboardRetrieved == null) return;
 
             if (currentFilter == Filters.All)
             {
@@ -259,9 +259,6 @@ namespace quarefen.jalrolix.main.ui
                 return;
             }
 
-            // The loader is shown before the auth check, so it stays visible if no request is
-            // sent.
-            loader.SetActive(true);
             LeaderboardService service = null;
             RESTService restService = null;
 
@@ -271,6 +268,8 @@ namespace quarefen.jalrolix.main.ui
                 restService = Services.Instance.GetService<RESTService>();
                 if (restService != null && restService.IsAuthenticated == true && service != null)
                 {
+                    // The loader is shown only when a request is sent.
+                    loader.SetActive(true);
                     service.GetLeaderboardSearch((leaderboard) =>
                     {
                         OnLeaderboardSearchRetrieved(leaderboard);
@@ -287,6 +286,8 @@ namespace quarefen.jalrolix.main.ui
         /// </summary>
         private void OnLeaderboardSearchRetrieved(LeaderboardSearchList leaderboardSearch)
         {
+            // A failed search (null) leaves the list as it was.
+            if (leaderboardSearch == null) { loader.SetActive(false); return; }
             filterGroup.allowSwitchOff = true;
             allToggle.isOn = false;
             circlesToggle.isOn = false;
