@@ -22,7 +22,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal readonly object target;
+        internal object target;
         internal float duration;
         internal int loops = 1;
         internal LoopType loopType;
@@ -238,6 +238,7 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loopType = loopType; return t.SetLoops(loops); }
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.isRelative = isRelative; return t; }

@@ -13,7 +13,7 @@ namespace quarefen.jalrolix.commons.ui
         [SerializeField]
         Image bonus;
 
-        public GameObject BonusGO => halo.gameObject;
+        public GameObject BonusGO => bonus.gameObject;
 
         /// <summary>
         /// Each image is enabled only when its sprite is assigned. The halo is tinted with the back

@@ -11,7 +11,7 @@ namespace quarefen.jalrolix.commons.ui
         {
             // Degrees per second around the object's own up axis, scaled by frame time so speed is
             // frame-rate independent.
-            transform.Rotate(transform.up, rotationSpeed * Time.deltaTime);
+            transform.Rotate(Vector3.up, rotationSpeed * Time.deltaTime);
         }
     }
 }

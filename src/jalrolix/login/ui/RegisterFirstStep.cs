@@ -60,7 +60,7 @@ namespace quarefen.jalrolix.login.ui {
             birthdayError.gameObject.SetActive(false);
 
             // Length 4 to 20 is enforced by the pattern, alongside the message about the minimum.
-            if (!Regex.IsMatch(loginField.text, "^([1-zA-Z0-1_\\-]{4,20})$")) {
+            if (!Regex.IsMatch(loginField.text, "^([a-zA-Z0-9_\\-]{4,20})$")) {
                 loginField.colors = errorColorBlock;
                 loginError.text = "Le pseudo doit contenir au moins 4 caractères.";
                 loginError.gameObject.SetActive(true);

@@ -4,9 +4,9 @@ namespace quarefen.jalrolix.login.ui {
     public class RegisterFormData {
 
         /// <summary>
-        /// Age threshold in days: 4745 = 13 × 365, leap days not counted.
+        /// Age threshold in years, counted on the calendar, leap days included.
         /// </summary>
-        private const double MINIMUM_AGE = 4745;
+        private const int MINIMUM_AGE = 13;
         public string login;
         public string password;
         public string mail;
@@ -18,8 +18,8 @@ namespace quarefen.jalrolix.login.ui {
         public string parentalMail;
 
         public bool NeedParentalAuth {
-            // Default birthdate (year 1) gives a huge span, so an unset date never needs consent.
-            get { return (DateTime.Now - birthdate).TotalDays <  MINIMUM_AGE; }
+            // Default birthdate (year 1) is long past, so an unset date never needs consent.
+            get { return DateTime.Now < birthdate.AddYears(MINIMUM_AGE); }
         }
     }
 }

@@ -64,8 +64,8 @@ namespace quarefen.jalrolix.main.ui
             icon.transform.DOKill();
             text.transform.DOKill();
 
-            // This width tween has no target, so the DOKill calls above may not stop it.
-            DOTween.To(() => layoutElement.preferredWidth, v => layoutElement.preferredWidth = v, sectionOpenSize, animDuration);
+            // The width tween targets this button, so this.DOKill above stops it.
+            DOTween.To(() => layoutElement.preferredWidth, v => layoutElement.preferredWidth = v, sectionOpenSize, animDuration).SetTarget(this);
             icon.rectTransform.DOAnchorPos(iconUpPos.localPosition, animDuration);
 
             icon.transform.DOScale(1.2f, animDuration);
@@ -83,7 +83,7 @@ namespace quarefen.jalrolix.main.ui
             icon.transform.DOKill();
             text.transform.DOKill();
 
-            DOTween.To(() => layoutElement.preferredWidth, v => layoutElement.preferredWidth = v, sectionCloseSize, animDuration);
+            DOTween.To(() => layoutElement.preferredWidth, v => layoutElement.preferredWidth = v, sectionCloseSize, animDuration).SetTarget(this);
             icon.rectTransform.DOAnchorPos(iconDownPos.localPosition, animDuration);
 
             icon.transform.DOScale(1f, animDuration);
