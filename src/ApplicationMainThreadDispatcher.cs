@@ -44,7 +44,8 @@ public class ApplicationMainThreadDispatcher : MonoBehaviour {
 
     public void AddTask(Action actionToQueue)
     {
-        executionListWithoutParams.Add(actionToQueue);
+        lock (executionListWithoutParams)
+            executionListWithoutParams.Add(actionToQueue);
     }
 
     private void Update()
@@ -53,8 +54,12 @@ public class ApplicationMainThreadDispatcher : MonoBehaviour {
         // frames. A null entry is removed and skipped but still uses that frame.
         if (executionListWithoutParams.Count > 0)
         {
-            Action taskToExecute = executionListWithoutParams[0];
-            executionListWithoutParams.RemoveAt(0);
+            Action taskToExecute;
+            lock (executionListWithoutParams)
+            {
+                taskToExecute = executionListWithoutParams[0];
+                executionListWithoutParams.RemoveAt(0);
+            }
             if (taskToExecute != null)
             {
                 taskToExecute();

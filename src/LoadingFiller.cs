@@ -12,10 +12,11 @@ public class LoadingFiller : MonoBehaviour
     [SerializeField] private List<Image> deltas;
     [SerializeField] [Range(0, 2)] private float animationTime;
     [SerializeField] private Color cardColor;
+    private Sequence s;
 
     private void OnEnable()
     {
-        Sequence s = DOTween.Sequence();
+        s = DOTween.Sequence();
         foreach (Image image in deltas)
         {
             // Every image starts fully transparent in the card colour, so only the fades below
@@ -46,8 +47,12 @@ public class LoadingFiller : MonoBehaviour
         s.Append(deltas[5].DOFade(1, animationTime));
         s.Join(deltas[3].DOFade(0, animationTime));
 
-        // Infinite loop; a new sequence is built on every enable and earlier ones are not killed
-        // here.
+        // Infinite loop; a new sequence is built on every enable and killed on disable.
         s.Play().SetLoops(-1);
+    }
+
+    private void OnDisable()
+    {
+        s.Kill();
     }
 }

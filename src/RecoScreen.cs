@@ -39,7 +39,7 @@ public class RecoScreen : MonoBehaviour
          rs = Services.Instance.GetService<RESTService>();
       }
       
-      ProfileService ps = Services.Instance.GetService<ProfileService>();
+      ProfileService ps = Services.Instance != null ? Services.Instance.GetService<ProfileService>() : null;
       
       // Unauthenticated sessions and demo profiles get no scanning: the screen is hidden and no
       // handlers are wired.

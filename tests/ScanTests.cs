@@ -55,6 +55,11 @@ namespace Game.Tests
             Run(() => PopupText == "Cette carte n'est pas reconnue.");
             Assert.Equal(2, AndroidDevice.askedPermissions.Count);
             Assert.Empty(exceptions);
+
+            Object.DestroyImmediate(quarefen.VSS.Services.Instance.gameObject);
+            RecoScreen offline = new GameObject("offline").AddComponent<RecoScreen>();
+            offline.Init(null);
+            Assert.False(offline.gameObject.activeSelf);
         }
     }
 }

@@ -25,11 +25,20 @@ namespace Game.Tests
         public override void Prepare(Action viewReady) { prepared = true; base.Prepare(viewReady); }
     }
 
+    public class ServicesReader : MonoBehaviour
+    {
+        void Awake() { Assert.NotNull(Services.Instance); }
+    }
+
     public class ScenesAndViewsTests : EngineTest
     {
         [Fact]
         public void A_scene_list_loads_its_enabled_scenes_and_calls_back()
         {
+            SceneManager.SetSceneBuilder("Start", s => { new GameObject("reader").AddComponent<ServicesReader>(); new GameObject("Services").AddComponent<Services>(); });
+            SceneManager.LoadScene("Start");
+            FrameLoop.Step();
+            Services services = Services.Instance;
             var list = ScriptableObject.CreateInstance<SceneList>();
             list.scenesToLoad = new List<SceneItem>
             {
@@ -38,8 +47,11 @@ namespace Game.Tests
                 new SceneItem { scene = "Debug", enabled = false },
             };
             bool loaded = false;
+            SceneManager.LoadScene("Other", LoadSceneMode.Additive);
             SceneList.Load(list, true, () => loaded = true);
             Run(() => loaded);
+            Assert.Empty(exceptions);
+            Assert.True(services && services == Services.Instance);
             Assert.Equal("Hud", SceneManager.GetActiveScene().name);
             Assert.True(SceneManager.GetSceneByName("Menu").isLoaded);
             Assert.False(SceneManager.GetSceneByName("Debug").IsValid());
@@ -111,6 +123,16 @@ namespace Game.Tests
             Input.PressKey(KeyCode.Escape);
             FrameLoop.Step();
             Assert.Equal(new[] { "answer False", "cancel" }, answers);
+
+            Services.Instance.GetService<BackButtonService>().MapBackButton(() => answers.Add("screen"));
+            popup.Show(b => answers.Add("answer " + b), () => answers.Add("cancel"));
+            yes.Click();
+            popup.Show(b => answers.Add("answer " + b), () => answers.Add("cancel"));
+            popup.Hide();
+            Input.PressKey(KeyCode.Escape);
+            FrameLoop.Step();
+            Assert.Equal(new[] { "answer False", "cancel", "answer True", "screen" }, answers);
+            popup.Prepare();
         }
 
         [Fact]
@@ -130,6 +152,15 @@ namespace Game.Tests
             validate.Click();
             Assert.Equal("Bob", submitted);
             Assert.Equal("Name", ((TextMeshProUGUI)field.placeholder).text);
+
+            bool cancelled = false;
+            Services.Instance.GetService<BackButtonService>().MapBackButton(() => submitted = "screen");
+            popup.Show(s => submitted = s, () => cancelled = true);
+            validate.Click();
+            Input.PressKey(KeyCode.Escape);
+            FrameLoop.Step();
+            Assert.Equal(("screen", false), (submitted, cancelled));
+            popup.Prepare();
         }
 
         [Fact]

@@ -22,6 +22,8 @@ namespace Game.Tests
         void AnyState_Update() { calls.Add("Any_Update"); }
         void AnyState_EnterState() { calls.Add("Any_Enter"); }
         void Default_ExitState() { calls.Add("Default_Exit"); }
+        void Run_OnCollisionStay(Collision c) { calls.Add("Run_Stay"); }
+        void AnyState_OnCollisionStay(Collision c) { calls.Add("Any_Stay"); }
     }
 
     public class StateMachineTests : EngineTest
@@ -43,6 +45,10 @@ namespace Game.Tests
             machine.calls.Clear();
             FrameLoop.Step();
             Assert.Equal(new[] { "Any_Update", "Run_Update", "Run_Enter_next_frame" }, machine.calls);
+
+            machine.calls.Clear();
+            machine.SendMessage("OnCollisionStay", new Collision());
+            Assert.Equal(new[] { "Any_Stay", "Run_Stay" }, machine.calls);
 
             machine.calls.Clear();
             machine.Go(Phase.Idle);

@@ -30,6 +30,9 @@ namespace Game.Tests
             chrono.Start();
             FrameLoop.RunFor(0.5f, 0.25f);
             Assert.Equal(1.5f, chrono.Time, 3);
+            var late = new Chronometer();
+            FrameLoop.RunFor(0.5f, 0.25f);
+            Assert.Equal(0.5f, late.Time, 3);
         }
 
         [Fact]
@@ -81,6 +84,14 @@ namespace Game.Tests
             Assert.Equal(new[] { 1, 3 }, ran);
             Assert.True(copy == null);
             Assert.Same(dispatcher, ApplicationMainThreadDispatcher.Instance);
+
+            int count = 0;
+            for (int i = 0; i < 100000; i++) dispatcher.AddTask(() => count++);
+            var adder = new System.Threading.Thread(() => { for (int i = 0; i < 300000; i++) { dispatcher.AddTask(() => count++); System.Threading.Thread.SpinWait(20); } });
+            adder.Start();
+            while (adder.IsAlive) FrameLoop.Step();
+            Assert.Equal(400000, count + dispatcher.Get<List<Action>>("executionListWithoutParams").FindAll(a => a != null).Count);
+            Assert.Empty(exceptions);
         }
 
         [Fact]
@@ -117,6 +128,23 @@ namespace Game.Tests
             Assert.False(group.interactable);
             panel.Show();
             Assert.True(group.blocksRaycasts);
+            panel.FadeOut(0f);
+            Assert.Equal((0f, false, false), (group.alpha, group.interactable, group.blocksRaycasts));
+
+            LoadingFiller filler = Prefab.Build<LoadingFiller>();
+            var images = new List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 6; i++) images.Add(new GameObject("delta" + i).AddComponent<UnityEngine.UI.Image>());
+            filler.Set("deltas", images);
+            filler.Set("animationTime", 0.5f);
+            filler.gameObject.SetActive(true);
+            FrameLoop.RunFor(0.3f);
+            filler.gameObject.SetActive(false);
+            float stopped = images[0].color.a;
+            FrameLoop.RunFor(0.3f);
+            Assert.Equal(stopped, images[0].color.a);
+            filler.gameObject.SetActive(true);
+            FrameLoop.RunFor(0.3f);
+            Assert.NotEqual(0f, images[0].color.a);
         }
 
         [Fact]

@@ -78,6 +78,7 @@ namespace quarefen.VSS {
                 SceneManager.LoadScene(this.levelTemplate.mainScene.sceneName);
             }catch(Exception e)
 			{
+				SceneManager.sceneLoaded -= OnSceneLoaded;
 				Kilogger.Error(e);
 				Kilogger.Warn("LEVEL LOADER :: ERROR WHEN LOADING VT " + levelTemplate.name + " WAS CATCHED");
 				// On failure the caller gets null.

@@ -36,7 +36,7 @@ namespace quarefen.VSS
         /// </summary>
         private void Awake()
         {
-            if (instance == null)
+            if (instance == null || instance == this)
             {
                 instance = this;
                 DontDestroyOnLoad(gameObject);

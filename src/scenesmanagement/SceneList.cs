@@ -112,6 +112,9 @@ namespace quarefen.scenesmanagement {
 
 			private void OnSceneLoaded(Scene s, LoadSceneMode loadMode) {
 				var sceneItem = this.sceneList.scenesToLoad.Find((si) => si.scene == s.name);
+				if (sceneItem == null) {
+					return;
+				}
 
 				if (sceneItem.isMainScene) {
 					SceneManager.SetActiveScene(s);

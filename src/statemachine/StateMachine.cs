@@ -248,7 +248,7 @@ namespace quarefen.statemachine
             DefaultOnTriggerStayDelegate = GetDelegate(DEFAULT_STATE, "OnTriggerStay", DoNothingCollider);
             DefaultOnTriggerExitDelegate = GetDelegate(DEFAULT_STATE, "OnTriggerExit", DoNothingCollider);
             DefaultOnCollisionEnterDelegate = GetDelegate(DEFAULT_STATE, "OnCollisionEnter", DoNothingCollision);
-            DefaultOnCollisionStayDelegate = GetDelegate(DEFAULT_STATE, "OnCollidionStay", DoNothingCollision);
+            DefaultOnCollisionStayDelegate = GetDelegate(DEFAULT_STATE, "OnCollisionStay", DoNothingCollision);
             DefaultOnCollisionExitDelegate = GetDelegate(DEFAULT_STATE, "OnCollisionExit", DoNothingCollision);
             DefaultOnMouseEnterDelegate = GetDelegate(DEFAULT_STATE, "OnMouseEnter", DoNothing);
             DefaultOnMouseStayDelegate = GetDelegate(DEFAULT_STATE, "OnMouseStay", DoNothing);
@@ -276,7 +276,7 @@ namespace quarefen.statemachine
             AnyOnTriggerStayDelegate = GetDelegate(ANY_STATE, "OnTriggerStay", DoNothingCollider);
             AnyOnTriggerExitDelegate = GetDelegate(ANY_STATE, "OnTriggerExit", DoNothingCollider);
             AnyOnCollisionEnterDelegate = GetDelegate(ANY_STATE, "OnCollisionEnter", DoNothingCollision);
-            AnyOnCollisionStayDelegate = GetDelegate(ANY_STATE, "OnCollidionStay", DoNothingCollision);
+            AnyOnCollisionStayDelegate = GetDelegate(ANY_STATE, "OnCollisionStay", DoNothingCollision);
             AnyOnCollisionExitDelegate = GetDelegate(ANY_STATE, "OnCollisionExit", DoNothingCollision);
             AnyOnMouseEnterDelegate = GetDelegate(ANY_STATE, "OnMouseEnter", DoNothing);
             AnyOnMouseStayDelegate = GetDelegate(ANY_STATE, "OnMouseStay", DoNothing);
@@ -335,7 +335,7 @@ namespace quarefen.statemachine
             OnTriggerStayDelegate = GetDelegate(currentState.ToString(), "OnTriggerStay", DefaultOnTriggerStayDelegate);
             OnTriggerExitDelegate = GetDelegate(currentState.ToString(), "OnTriggerExit", DefaultOnTriggerExitDelegate);
             OnCollisionEnterDelegate = GetDelegate(currentState.ToString(), "OnCollisionEnter", DefaultOnCollisionEnterDelegate);
-            OnCollisionStayDelegate = GetDelegate(currentState.ToString(), "OnCollidionStay", DefaultOnCollisionStayDelegate);
+            OnCollisionStayDelegate = GetDelegate(currentState.ToString(), "OnCollisionStay", DefaultOnCollisionStayDelegate);
             OnCollisionExitDelegate = GetDelegate(currentState.ToString(), "OnCollisionExit", DefaultOnCollisionExitDelegate);
             OnMouseEnterDelegate = GetDelegate(currentState.ToString(), "OnMouseEnter", DefaultOnMouseEnterDelegate);
             OnMouseStayDelegate = GetDelegate(currentState.ToString(), "OnMouseStay", DefaultOnMouseStayDelegate);
@@ -507,8 +507,8 @@ namespace quarefen.statemachine
 
         void OnCollisionExit(Collision other)
         {
-            OnCollisionExitDelegate(other);
             AnyOnCollisionExitDelegate(other);
+            OnCollisionExitDelegate(other);
         }
 
         void OnMouseEnter()

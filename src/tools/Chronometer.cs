@@ -6,7 +6,7 @@ namespace quarefen.tools
 		/// <summary>
 		/// Counts unscaled seconds, so it keeps running while the game's time scale is 0.
 		/// </summary>
-		private float lastTotalTime;
+		private float lastTotalTime = UnityEngine.Time.unscaledTime;
 		private float time;
 		public float Time {
 			get { UpdateTime(); return time; }

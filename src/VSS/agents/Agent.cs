@@ -31,5 +31,10 @@ namespace quarefen.VSS.agents
 		{
 			onApplicationQuit?.Invoke();
 		}
+
+		private void OnGUI()
+		{
+			onGUI?.Invoke();
+		}
 	}
 }

@@ -46,7 +46,7 @@ namespace quarefen.VSS.agents
 
         public static void OnAgentDestroyed(Agent a)
 		{
-			availableAgents.Remove(a);
+			availableAgents.RemoveAll(x => x == a);
 		}
 	}
 }

@@ -9,6 +9,7 @@ namespace quarefen.VSS.defaults {
 	/// <summary>
 	/// Empty or null fields keep the texts already set on the prefab.
 	/// </summary>
+	[Serializable]
 	public class InputPopupViewData{
 		public string message;
 		public string titleText;
@@ -49,6 +50,7 @@ namespace quarefen.VSS.defaults {
 
 		private Action<string> onSubmit;
 		private Action onCancel;
+		private BackButtonService mappedBack;
 
 		/// <summary>
 		/// Re-enables both buttons every time, as a previous use may have left them off.
@@ -104,13 +106,18 @@ namespace quarefen.VSS.defaults {
 			{
 				BackButtonService bbs = Services.Instance.GetService<BackButtonService>();
 				// The back button acts like cancel while this popup is open.
-				bbs?.MapBackButton(() => { OnCancelButton(); });
+				bbs?.MapBackButton(() => { mappedBack = null; OnCancelButton(); });
+				mappedBack = bbs;
 			}
 		}
 
 		public override void Hide()
 		{
 			shown = false;
+			// A close by button or by code drops the back action mapped in Show; the back key pops
+			// its own.
+			mappedBack?.PopLast();
+			mappedBack = null;
 			gameObject.SetActive(false);
 		}
 	}

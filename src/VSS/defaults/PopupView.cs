@@ -9,6 +9,7 @@ namespace quarefen.VSS.defaults {
 	/// <summary>
 	/// Empty or null texts keep the texts already set on the prefab.
 	/// </summary>
+	[Serializable]
 	public class PopupViewData {
 		public PopupType popupType;
 		public string message;
@@ -56,6 +57,7 @@ namespace quarefen.VSS.defaults {
 
         private Action<bool> onSubmit;
 		private Action onCancel;
+		private BackButtonService mappedBack;
 
         /// <summary>
         /// Turns everything off first so each type enables only its own controls; a type not listed
@@ -160,13 +162,18 @@ namespace quarefen.VSS.defaults {
 			{
 				BackButtonService bbs = Services.Instance.GetService<BackButtonService>();
 				// The back button acts like cancel even on types without a visible cancel button.
-				bbs?.MapBackButton(() => { OnCancelButton(); });
+				bbs?.MapBackButton(() => { mappedBack = null; OnCancelButton(); });
+				mappedBack = bbs;
 			}
 		}
 
 		public override void Hide()
 		{
 			shown = false;
+			// A close by button or by code drops the back action mapped in Show; the back key pops
+			// its own.
+			mappedBack?.PopLast();
+			mappedBack = null;
 			gameObject.SetActive(false);
 		}
 	}

@@ -126,7 +126,8 @@ namespace quarefen.tools.ui
 		{
 			if(fadeTime == 0)
 			{
-				group.alpha = end;
+				alpha = end;
+				UpdateAlpha();
 				yield break;
 			}
 			float time = 0;

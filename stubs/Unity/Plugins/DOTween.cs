@@ -255,6 +255,7 @@ namespace DG.Tweening
     public static class TweenExtensions
     {
         public static T Play<T>(this T t) where T : Tween { return t; }
+        public static void Kill(this Tween t) { t.Kill(); }
         public static float Duration(this Tween t, bool includeLoops = true) { return !includeLoops ? t.duration : t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops; }
     }
 
