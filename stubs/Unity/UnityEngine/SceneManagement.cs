@@ -21,12 +21,11 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        readonly int handle;
         internal Scene(int handle) { this.handle = handle; }
+        public int handle { get; }
         internal SceneData Data => SceneManager.Find(handle);
         public string name => Data?.name;
         public bool isLoaded => Data != null && Data.loaded;
-        public int handleValue => handle;
         public int rootCount => Data?.roots.Count ?? 0;
         public bool IsValid() { return Data != null; }
         public GameObject[] GetRootGameObjects() { return Data?.roots.Where(g => g).ToArray() ?? new GameObject[0]; }
