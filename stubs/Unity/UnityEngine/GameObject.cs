@@ -87,8 +87,7 @@ namespace UnityEngine
             }
             else
             {
-                bool was = activeInHierarchy;
-                if (was) Lifecycle.Deactivate(this);
+                if (activeInHierarchy) Lifecycle.Deactivate(this);
                 activeSelf_ = false;
             }
         }
