@@ -139,7 +139,7 @@ namespace Game.Tests
 
         static void Scene(string name, Action build) { SceneManager.SetSceneBuilder(name, s => build()); }
 
-        /// <summary>Names the scenes a state's serialized scene fields hold: field prefix (+ "Scene"), scene name, ...</summary>
+        /// <summary>A new, empty child object of the given name under the component.</summary>
         static Transform Child(Component parent, string name)
         {
             var go = new GameObject(name);
