@@ -283,7 +283,7 @@ namespace Game.Tests
 
             Match.Play(() => over);
             Assert.Equal(GameState.GameOver, game.currentState);
-            bool? expected = game.firstPlayer.HasTwoStacksEmpty && game.secondPlayer.HasTwoStacksEmpty ? (bool?)null : !game.firstPlayer.HasTwoStacksEmpty;
+            bool? expected = game.firstPlayer.HasTwoStacksEmpty && game.secondPlayer.HasTwoStacksEmpty ? null : !game.firstPlayer.HasTwoStacksEmpty;
             Assert.Equal(expected, result);
             foreach (var (field, player) in sides)                                // revived cards have left the graveyards
             {
