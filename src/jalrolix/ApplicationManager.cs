@@ -151,9 +151,9 @@ namespace quarefen.jalrolix
 
         public void OnLoginOver()
         {
-            InitiationService services = Services.Instance.GetService<InitiationService>();
+            InitiationService initiationService = Services.Instance.GetService<InitiationService>();
             // Decides whether onboarding must run before the profile is fetched.
-            services.GetInitiationState(OnInitiationStateRetrieved);
+            initiationService.GetInitiationState(OnInitiationStateRetrieved);
         }
 
         public void OnDemoStarted()
@@ -301,7 +301,7 @@ namespace quarefen.jalrolix
             SetState(ApplicationState.Menu);
             ShowLoadingScreen(() =>
             {
-                SceneLoader.Load<MainMenuState>(menuStateScene, (MainMenuState inis) =>
+                SceneLoader.Load<MainMenuState>(menuStateScene, (MainMenuState menuState) =>
                                                 {
                 }, LoadSceneMode.Additive);
             });
