@@ -190,7 +190,7 @@ namespace Game.Tests
             REST_Token token = Service<RESTService>().Token;
             string access = token.access_token;
             token.access_token = "refused";
-            App.OnInitationOver();
+            App.OnInitiationOver();
             Run(() => ShownPopup(question));
             Assert.Equal(ApplicationState.DataRetrieve, App.CurrentState);
             token.access_token = access;

@@ -186,7 +186,7 @@ namespace quarefen.jalrolix
         }
 
         
-        public void OnInitationOver()
+        public void OnInitiationOver()
         {
             SetState(ApplicationState.DataRetrieve);
         }

@@ -99,7 +99,7 @@ namespace quarefen.jalrolix.initiation {
                     });
                 }
                 else {
-                    ApplicationManager.Instance.OnInitationOver();
+                    ApplicationManager.Instance.OnInitiationOver();
                 }
             });
         }
