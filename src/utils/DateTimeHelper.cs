@@ -30,7 +30,7 @@ namespace quarefen.utils
 			return TimestampToDateTime(timestamp).ToLocalTime();
 		}
 
-		public static DateTime TimestampMillisecondsToLocaDateTime(double timestamp)
+		public static DateTime TimestampMillisecondsToLocalDateTime(double timestamp)
 		{
 			return TimestampMillisecondsToDateTime(timestamp).ToLocalTime();
 		}
