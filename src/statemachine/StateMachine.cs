@@ -449,8 +449,7 @@ namespace quarefen.statemachine
                 {
                     // CreateDelegate throws when the method's signature does not fit T. The
                     // exception is swallowed so that the mismatch falls through to defaultMethod.
-                    T newDelegate = (Delegate.CreateDelegate(typeof(T), this, mInfo) as T);
-                    return newDelegate;
+                    return Delegate.CreateDelegate(typeof(T), this, mInfo) as T;
                 }
                 catch (Exception)
                 {
