@@ -19,7 +19,7 @@ namespace quarefen.VSS.agents
                 // Needs creation
                 GameObject go = new GameObject("agent");
                 go.hideFlags = HideFlags.HideAndDontSave;
-                UnityEngine.Object.DontDestroyOnLoad(go.gameObject);
+                UnityEngine.Object.DontDestroyOnLoad(go);
 
 
                 Agent newAgent = go.AddComponent<Agent>();
