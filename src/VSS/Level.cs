@@ -89,7 +89,7 @@ namespace quarefen.VSS {
         public void Load<L>(LevelTemplate levelTemplate, Action<L> onLevelLoaded) where L : Level
         {
             // The caller gets null if the level is not of type L.
-            Load(levelTemplate, (Level al) => { onLevelLoaded?.Invoke(al as L); });
+            Load(levelTemplate, (Level level) => { onLevelLoaded?.Invoke(level as L); });
 		}
 
 		private void OnSceneLoaded(Scene scene, LoadSceneMode loadMode)
@@ -99,19 +99,19 @@ namespace quarefen.VSS {
 			if (scene.name != levelTemplate.mainScene.sceneName) return;
 
             SceneManager.sceneLoaded -= OnSceneLoaded;
-            Level al = null;
+            Level level = null;
             foreach (GameObject rootGO in scene.GetRootGameObjects())
             {
-                al = rootGO.GetComponentInChildren<Level>();
-                if (al) break;
+                level = rootGO.GetComponentInChildren<Level>();
+                if (level) break;
             }
 
-			if(!al)
+			if(!level)
 				Kilogger.Warn("LEVEL LOADER :: THERE IS NO ABSTRACT LEVEL IN LOADED SCENE");
 
 			
             // Called with null when the scene contains no Level.
-            callback?.Invoke(al);
+            callback?.Invoke(level);
         }
 	}
 }
