@@ -48,9 +48,9 @@ namespace quarefen.saver {
             bool success = false;
 
 			try {
-                byte[] bytesToBeEncrypted = GetEncryptionKey();
+                byte[] salt = GetEncryptionKey();
 
-                Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, bytesToBeEncrypted);
+                Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, salt);
                 RijndaelManaged RM = new RijndaelManaged();
 				RM.Key = rdb.GetBytes(RM.KeySize / 8);
                 RM.IV = rdb.GetBytes(RM.BlockSize / 8);
@@ -77,9 +77,9 @@ namespace quarefen.saver {
 			var loadedResult = new T();
             bool success = false;
 			try {
-                byte[] bytesToBeEncrypted = GetEncryptionKey();
+                byte[] salt = GetEncryptionKey();
 
-				Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, bytesToBeEncrypted);
+				Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, salt);
 				RijndaelManaged RM = new RijndaelManaged();
 				RM.Key = rdb.GetBytes(RM.KeySize / 8);
 				RM.IV = rdb.GetBytes(RM.BlockSize / 8);
