@@ -27,17 +27,17 @@ namespace quarefen.saver {
         private string OldFilePathWithId(int id) => Path.Combine(Application.persistentDataPath, typeof(T).FullName + id + ".ffo");
 
 		public override void Save(MonoBehaviour sceneObject, string saveName, T data, Action<bool> callback) {
-			var _FilePath = Path.Combine(Application.persistentDataPath, saveName + ".ff");
-			var _OldFilePath = Path.Combine(Application.persistentDataPath, saveName + ".ffo");
+			var filePath = Path.Combine(Application.persistentDataPath, saveName + ".ff");
+			var oldFilePath = Path.Combine(Application.persistentDataPath, saveName + ".ffo");
 
-            this.Save(sceneObject, data, _FilePath, _OldFilePath, callback);
+            this.Save(sceneObject, data, filePath, oldFilePath, callback);
 		}
 
         public override void Save(MonoBehaviour sceneObject, int saveId, T data, Action<bool> callback) {
-            var _FilePath = FilePathWithId(saveId);
-            var _OldFilePath = OldFilePathWithId(saveId);
+            var filePath = FilePathWithId(saveId);
+            var oldFilePath = OldFilePathWithId(saveId);
 
-            this.Save(sceneObject, data, _FilePath, _OldFilePath, callback);
+            this.Save(sceneObject, data, filePath, oldFilePath, callback);
         }
 
 
@@ -66,17 +66,17 @@ namespace quarefen.saver {
         protected abstract void DoSave(MonoBehaviour sceneObject, T data, string filepath, Action<bool> callback);
 
         public override void Load(MonoBehaviour sceneObject, string saveName, Action<bool, T> callback) {
-            var _FilePath = Path.Combine(Application.persistentDataPath, saveName + ".ff");
-            var _OldFilePath = Path.Combine(Application.persistentDataPath, saveName + ".ffo");
+            var filePath = Path.Combine(Application.persistentDataPath, saveName + ".ff");
+            var oldFilePath = Path.Combine(Application.persistentDataPath, saveName + ".ffo");
 
-            this.Load(sceneObject, _FilePath, _OldFilePath, callback);
+            this.Load(sceneObject, filePath, oldFilePath, callback);
         }
 
         public override void Load(MonoBehaviour sceneObject, int saveId, Action<bool, T> callback) {
-			var _FilePath = FilePathWithId(saveId);
-            var _OldFilePath = OldFilePathWithId(saveId);
+			var filePath = FilePathWithId(saveId);
+            var oldFilePath = OldFilePathWithId(saveId);
 
-			this.Load(sceneObject, _FilePath, _OldFilePath, callback);
+			this.Load(sceneObject, filePath, oldFilePath, callback);
 		}
 
 
