@@ -37,9 +37,9 @@ namespace quarefen.scenesmanagement {
 			loader.Load ( scene.sceneName , destinationScene.sceneName , onSceneLoaded );
 		}
 
-		public static void Load<T> (SceneStruct scene , Action<T , Scene> OnSceneLoaded , LoadSceneMode loadMode = LoadSceneMode.Additive) where T : Component {
+		public static void Load<T> (SceneStruct scene , Action<T , Scene> onSceneLoaded , LoadSceneMode loadMode = LoadSceneMode.Additive) where T : Component {
 			Loader<T> loader = new Loader<T> ();
-			loader.Load (scene.sceneName , OnSceneLoaded , loadMode);
+			loader.Load (scene.sceneName , onSceneLoaded , loadMode);
 		}
 
 		/// <summary>
