@@ -176,7 +176,7 @@ namespace quarefen.scenesmanagement {
 						break;
 				}
 				if (!component)
-					Kilogger.Warn ("LEVEL LOADER :: THERE IS NO COMPONENT OF TYPE "+typeof(T) + " IN LOADED SCENE");
+					Kilogger.Warn ("SCENE LOADER :: THERE IS NO COMPONENT OF TYPE "+typeof(T) + " IN LOADED SCENE");
 				// Merging happens before the callback, so the callback's scene argument refers to
 				// the scene that has been merged away. The component itself remains in the
 				// destination scene.
