@@ -32,7 +32,7 @@ namespace quarefen.saver {
 		}
 
 		protected override void DoSave(MonoBehaviour sceneObject, T data, string filepath, Action<bool> callback) {
-            Kilogger.Info("JSON LOADER :: LOADING FROM FILE : " + filepath);
+            Kilogger.Info("JSON SAVER :: SAVING TO FILE : " + filepath);
 
 			var result = JsonUtility.ToJson(data);
             bool success = false;
