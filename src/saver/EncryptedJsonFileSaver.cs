@@ -42,7 +42,7 @@ namespace quarefen.saver {
 		}
         
 		protected override void DoSave(MonoBehaviour sceneObject, T data, string filepath, Action<bool> callback) {
-			Kilogger.Info("ENCRYPTERD SAVER :: SAVING TO FILE : " + filepath);
+			Kilogger.Info("ENCRYPTED SAVER :: SAVING TO FILE : " + filepath);
 
 			var jsonResult = JsonUtility.ToJson(data);
             bool success = false;

@@ -5,7 +5,7 @@ namespace quarefen.tools {
          public static T Next<T> (this T src) where T : struct
         {
             if (!typeof(T).IsEnum) {
-                throw new ArgumentException(String.Format("Argumnent {0} is not an Enum", typeof(T).FullName));
+                throw new ArgumentException(String.Format("Argument {0} is not an Enum", typeof(T).FullName));
             }
  
             T[] Arr = (T[]) Enum.GetValues(src.GetType());

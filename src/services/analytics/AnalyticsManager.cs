@@ -98,7 +98,7 @@ namespace quarefen.services.analytics {
 				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR FIREBASE NOT YET IMPLEMENTED");
 			}
 			if (data.useUnityAnalytics) {
-				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNIY NOT YET IMPLEMENTED");
+				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNITY NOT YET IMPLEMENTED");
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace quarefen.services.analytics {
 				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR FIREBASE NOT YET IMPLEMENTED");
 			}
 			if (data.useUnityAnalytics) {
-				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNIY NOT YET IMPLEMENTED");
+				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNITY NOT YET IMPLEMENTED");
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace quarefen.services.analytics {
 				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR FIREBASE NOT YET IMPLEMENTED");
 			}
 			if (data.useUnityAnalytics) {
-				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNIY NOT YET IMPLEMENTED");
+				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNITY NOT YET IMPLEMENTED");
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace quarefen.services.analytics {
 				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR FIREBASE NOT YET IMPLEMENTED");
 			}
 			if (data.useUnityAnalytics) {
-				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNIY NOT YET IMPLEMENTED");
+				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNITY NOT YET IMPLEMENTED");
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace quarefen.services.analytics {
 				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR FIREBASE NOT YET IMPLEMENTED");
 			}
 			if (data.useUnityAnalytics) {
-				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNIY NOT YET IMPLEMENTED");
+				Kilogger.Warn ("ANALYTICS MANAGER :: USER PROPERTIES FOR UNITY NOT YET IMPLEMENTED");
 			}
 		}
 		#endregion
