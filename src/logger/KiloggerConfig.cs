@@ -6,7 +6,7 @@ namespace quarefen.logger
     /// The default fileName equals Kilogger.CONFIG_FILE_NAME, so an asset made from this menu loads
     /// once it is placed in a Resources folder.
     /// </summary>
-    [CreateAssetMenu(menuName = "quarefen/loggerconfig", fileName = "kilogger_config")]
+    [CreateAssetMenu(menuName = "quarefen/loggerconfig", fileName = Kilogger.CONFIG_FILE_NAME)]
     public class KiloggerConfig : ScriptableObject
     {
         [Header("Editor")]
