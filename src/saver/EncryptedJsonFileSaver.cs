@@ -42,15 +42,15 @@ namespace quarefen.saver {
 		}
         
 		protected override void DoSave(MonoBehaviour sceneObject, T data, string filepath, Action<bool> callback) {
-			Kilogger.Info("ENCRYPTERD SAVER :: SAVING TO FILE : " + filepath);
+			Kilogger.Info("ENCRYPTED SAVER :: SAVING TO FILE : " + filepath);
 
 			var jsonResult = JsonUtility.ToJson(data);
             bool success = false;
 
 			try {
-                byte[] bytesToBeEncrypted = GetEncryptionKey();
+                byte[] salt = GetEncryptionKey();
 
-                Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, bytesToBeEncrypted);
+                Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, salt);
                 RijndaelManaged RM = new RijndaelManaged();
 				RM.Key = rdb.GetBytes(RM.KeySize / 8);
                 RM.IV = rdb.GetBytes(RM.BlockSize / 8);
@@ -77,9 +77,9 @@ namespace quarefen.saver {
 			var loadedResult = new T();
             bool success = false;
 			try {
-                byte[] bytesToBeEncrypted = GetEncryptionKey();
+                byte[] salt = GetEncryptionKey();
 
-				Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, bytesToBeEncrypted);
+				Rfc2898DeriveBytes rdb = new Rfc2898DeriveBytes(PASSWORD, salt);
 				RijndaelManaged RM = new RijndaelManaged();
 				RM.Key = rdb.GetBytes(RM.KeySize / 8);
 				RM.IV = rdb.GetBytes(RM.BlockSize / 8);

@@ -37,9 +37,9 @@ namespace quarefen.scenesmanagement {
 			loader.Load ( scene.sceneName , destinationScene.sceneName , onSceneLoaded );
 		}
 
-		public static void Load<T> (SceneStruct scene , Action<T , Scene> OnSceneLoaded , LoadSceneMode loadMode = LoadSceneMode.Additive) where T : Component {
+		public static void Load<T> (SceneStruct scene , Action<T , Scene> onSceneLoaded , LoadSceneMode loadMode = LoadSceneMode.Additive) where T : Component {
 			Loader<T> loader = new Loader<T> ();
-			loader.Load (scene.sceneName , OnSceneLoaded , loadMode);
+			loader.Load (scene.sceneName , onSceneLoaded , loadMode);
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace quarefen.scenesmanagement {
 						break;
 				}
 				if (!component)
-					Kilogger.Warn ("LEVEL LOADER :: THERE IS NO COMPONENT OF TYPE "+typeof(T) + " IN LOADED SCENE");
+					Kilogger.Warn ("SCENE LOADER :: THERE IS NO COMPONENT OF TYPE "+typeof(T) + " IN LOADED SCENE");
 				// Merging happens before the callback, so the callback's scene argument refers to
 				// the scene that has been merged away. The component itself remains in the
 				// destination scene.
