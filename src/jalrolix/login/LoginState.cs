@@ -52,7 +52,7 @@ namespace quarefen.jalrolix.login
 
     private void ShowLogin()
     {
-      loginView.Show(new Action<LoginFormData>(OnLoginForm), null);
+      loginView.Show(OnLoginForm, null);
     }
 
     private void OnLoginForm(LoginFormData loginForm)

@@ -64,8 +64,8 @@ namespace quarefen.jalrolix.login.ui {
         }
 
         private void OnConfirm() {
-            currentStep.PopulateAndValidate(formData, value => {
-                if (!value) {
+            currentStep.PopulateAndValidate(formData, valid => {
+                if (!valid) {
                     return ;
                 }
 
