@@ -67,19 +67,19 @@ namespace quarefen.jalrolix.initiation {
             loadPopup.Prepare(loadPopupData);
 
             PopupView errorPopup = UtilsManager.Instance.CreatePopup();
-            PopupViewData erroPopupData = new PopupViewData {
+            PopupViewData errorPopupData = new PopupViewData {
                 message = "Une erreur est survenue, voulez vous réessayer ?",
                 popupType = PopupType.dialog,
                 yesText = "Oui",
                 noText = "Non"
             };
 
-            errorPopup.Prepare(erroPopupData);
+            errorPopup.Prepare(errorPopupData);
 
-            UptateInitiation(data, loadPopup, errorPopup);
+            UpdateInitiation(data, loadPopup, errorPopup);
         }
 
-        private void UptateInitiation(InitiationFormData data, PopupView loader, PopupView errorPopup) {
+        private void UpdateInitiation(InitiationFormData data, PopupView loader, PopupView errorPopup) {
             loader.Show();
             InitiationService initiationService = Services.Instance.GetService<InitiationService>();
             // On failure the player can retry with the same data. Declining or closing the popup
@@ -89,7 +89,7 @@ namespace quarefen.jalrolix.initiation {
                     loader.Hide();
                     errorPopup.Show(retry => {
                         if (retry) {
-                            UptateInitiation(data, loader, errorPopup);
+                            UpdateInitiation(data, loader, errorPopup);
                         }
                         else {
                             ApplicationManager.Instance.OpenLogin();

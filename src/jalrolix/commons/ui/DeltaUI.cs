@@ -48,7 +48,7 @@ namespace quarefen.jalrolix.commons.ui
         [Header("Behaviour")]
         public bool switchOnClick;
         public bool CanMagnify;
-        private float millisecondsThreeshold = 400;
+        private float millisecondsThreshold = 400;
 
         [Header("Defaults")]
         [SerializeField]
@@ -231,7 +231,7 @@ namespace quarefen.jalrolix.commons.ui
         {
             while (true)
             {
-                if ((DateTime.Now - pointerDownDate).TotalMilliseconds >= millisecondsThreeshold)
+                if ((DateTime.Now - pointerDownDate).TotalMilliseconds >= millisecondsThreshold)
                 {
                     transform.localScale = localScale * 1.5f;
                     break;
@@ -248,7 +248,7 @@ namespace quarefen.jalrolix.commons.ui
         {
             StopAllCoroutines();
             transform.localScale = localScale;
-            if ((DateTime.Now - pointerDownDate).TotalMilliseconds < millisecondsThreeshold)
+            if ((DateTime.Now - pointerDownDate).TotalMilliseconds < millisecondsThreshold)
             {
                 if (eventData.dragging)
                 {

@@ -242,13 +242,13 @@ namespace quarefen.jalrolix.main.ui
             if (profileService.Profile.isDemoProfile == true)
             {
                 var popup = UtilsManager.Instance.CreatePopup();
-                var poupData = new PopupViewData()
+                var popupData = new PopupViewData()
                 {
                     message = "La recherche est indisponible en mode démo",
                     yesText = "Ok",
                     popupType = PopupType.alert
                 };
-                popup.Prepare(poupData);
+                popup.Prepare(popupData);
                 popup.Show((b) =>
                 {
                 },

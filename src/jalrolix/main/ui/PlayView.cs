@@ -212,14 +212,14 @@ namespace quarefen.jalrolix.main.ui
         private void PrepareQuitPopup()
         {
             quitPopup = UtilsManager.Instance.CreatePopup();
-            var poupData = new PopupViewData()
+            var popupData = new PopupViewData()
             {
                 message = "Etes vous sûr de vouloir quitter ?",
                 noText = "Annuler",
                 yesText = "Oui",
                 popupType = PopupType.dialog
             };
-            quitPopup.Prepare(poupData);
+            quitPopup.Prepare(popupData);
         }
 
         public void ShowArrows(Action callback)
