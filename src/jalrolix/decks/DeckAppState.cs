@@ -204,20 +204,20 @@ namespace quarefen.jalrolix.decks {
 							(bool success) => {
 								ApplicationManager.Instance.HideLoadingScreen();
 								if (ps.Profile.unseenTrophies > 0) {
-									PopupView unregisteredPopup = UtilsManager.Instance.CreatePopup();
+									PopupView trophyPopup = UtilsManager.Instance.CreatePopup();
 									string trophyFormatMessage = "Vous avez un nouveau trophée, rendez-vous dans le menu principal, section challenges pour l'admirer !";
 									// Plural wording from two trophies up, e.g. 3 gives "Vous avez
 									// 3 nouveaux trophées".
 									if (ps.Profile.unseenTrophies > 1) {
 										trophyFormatMessage = "Vous avez " + ps.Profile.unseenTrophies + " nouveaux trophées, rendez-vous dans le menu principal, section challenges pour les admirer !";
 									}
-									PopupViewData unregisteredPopupData = new PopupViewData() {
+									PopupViewData trophyPopupData = new PopupViewData() {
 										message = trophyFormatMessage,
 										popupType = PopupType.alert,
 										yesText = "Ok"
 									};
-									unregisteredPopup.Prepare(unregisteredPopupData);
-									unregisteredPopup.Show((bool result) => { }, () => { });
+									trophyPopup.Prepare(trophyPopupData);
+									trophyPopup.Show((bool result) => { }, () => { });
 								}
 							},
 							false

@@ -49,10 +49,10 @@ namespace quarefen.jalrolix.commons.models
         /// fronts or backs list makes the index 0 access throw, and the same front or back can come
         /// up in any number of cards.
         /// </summary>
-        public static Delta GenerateRandom(int index, Deltas availableDeltas)
+        public static Delta GenerateRandom(int id, Deltas availableDeltas)
         {
             Delta d = new Delta();
-            d.id = index;
+            d.id = id;
             d.front = availableDeltas.fronts[UnityEngine.Random.Range(0, availableDeltas.fronts.Count)];
             d.back = availableDeltas.backs[UnityEngine.Random.Range(0, availableDeltas.backs.Count)];
             d.isFreeDelta = false;

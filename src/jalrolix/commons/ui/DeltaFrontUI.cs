@@ -111,10 +111,10 @@ namespace quarefen.jalrolix.commons.ui
 
         /// <summary>
         /// Writes plain numbers, without the 6/9 dot that SetAttackValue adds. With doPunchUp the
-        /// punch is b, otherwise 1/b: b = 0.2 punches by 0.2 or by 5. The callback hangs only on
-        /// the yellow tween; all three share the same duration.
+        /// punch is punchValue, otherwise 1/punchValue: 0.2 punches by 0.2 or by 5. The callback
+        /// hangs only on the yellow tween; all three share the same duration.
         /// </summary>
-        public void UpdateAttacks(int yellow, int red, int blue, bool doPunchUp, float bonusIconAnimDuration, float b, System.Action callback)
+        public void UpdateAttacks(int yellow, int red, int blue, bool doPunchUp, float bonusIconAnimDuration, float punchValue, System.Action callback)
         {
             yellowPower.text = yellow.ToString();
             redPower.text = red.ToString();
@@ -122,9 +122,9 @@ namespace quarefen.jalrolix.commons.ui
 
             if (doPunchUp)
             {
-                bluePower.transform.DOPunchScale(Vector3.one * b, bonusIconAnimDuration, 1, 1.0f);
-                redPower.transform.DOPunchScale(Vector3.one * b, bonusIconAnimDuration, 1, 1.0f);
-                yellowPower.transform.DOPunchScale(Vector3.one * b, bonusIconAnimDuration, 1, 1.0f).OnComplete(() => {
+                bluePower.transform.DOPunchScale(Vector3.one * punchValue, bonusIconAnimDuration, 1, 1.0f);
+                redPower.transform.DOPunchScale(Vector3.one * punchValue, bonusIconAnimDuration, 1, 1.0f);
+                yellowPower.transform.DOPunchScale(Vector3.one * punchValue, bonusIconAnimDuration, 1, 1.0f).OnComplete(() => {
                     if (callback != null)
                     {
                         callback();
@@ -133,9 +133,9 @@ namespace quarefen.jalrolix.commons.ui
             }
             else
             {
-                bluePower.transform.DOPunchScale(Vector3.one / b, bonusIconAnimDuration, 1, 1.0f);
-                redPower.transform.DOPunchScale(Vector3.one / b, bonusIconAnimDuration, 1, 1.0f);
-                yellowPower.transform.DOPunchScale(Vector3.one / b, bonusIconAnimDuration, 1, 1.0f).OnComplete(() => {
+                bluePower.transform.DOPunchScale(Vector3.one / punchValue, bonusIconAnimDuration, 1, 1.0f);
+                redPower.transform.DOPunchScale(Vector3.one / punchValue, bonusIconAnimDuration, 1, 1.0f);
+                yellowPower.transform.DOPunchScale(Vector3.one / punchValue, bonusIconAnimDuration, 1, 1.0f).OnComplete(() => {
                     if (callback != null)
                     {
                         callback();

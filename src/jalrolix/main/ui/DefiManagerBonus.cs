@@ -28,8 +28,8 @@ namespace quarefen.jalrolix.main.ui
 
             var delt = this.deltas[1, target, false];
 
-            var ds = this.deltas[Rarity.Common, DeltaColor.Blue];
-           this.backIcon.sprite = ds.background;
+            var commonBlue = this.deltas[Rarity.Common, DeltaColor.Blue];
+            this.backIcon.sprite = commonBlue.background;
             this.bonusHalo.sprite = delt.Back.BonusHalo;
         }
 
