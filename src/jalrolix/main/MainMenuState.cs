@@ -141,7 +141,7 @@ namespace quarefen.jalrolix.main
                     // play section stay until step three closes.
                     tutoView.ShowMentor(MenuTextKeys.profileKey1, () => { tutoView.ShowMentor(MenuTextKeys.profileKey2, () =>
                     { ((PlayView)menuSections[MenuSection.Play]).ShowArrows(() => { tutoView.SetCanCloseMentor(); }); tutoView.ShowMentor(MenuTextKeys.profileKey3, () =>
-                    {((PlayView)(menuSections[MenuSection.Play])).HideArrows(null); tutoView.ShowMentor(MenuTextKeys.profileKey4, () =>
+                    {((PlayView)menuSections[MenuSection.Play]).HideArrows(null); tutoView.ShowMentor(MenuTextKeys.profileKey4, () =>
                     { tutoView.ShowMentor(MenuTextKeys.profileKey5, () => { PlayerPrefs.SetInt(MenuTextKeys.profileKey1, 1); }, true); tutoView.SetCanCloseMentor(); }, false); tutoView.SetCanCloseMentor(); }, false);
                     }, false); tutoView.SetCanCloseMentor();
                     }, false); tutoView.SetCanCloseMentor();

@@ -67,7 +67,7 @@ namespace quarefen.jalrolix.main.ui
             }
             else
             {
-                var go = Instantiate<DefiManager>(noDefiTemplate, DefiTopTransform);
+                Instantiate<DefiManager>(noDefiTemplate, DefiTopTransform);
             }
 
             if (data.defis.Count > 1)
@@ -92,7 +92,7 @@ namespace quarefen.jalrolix.main.ui
             }
             else
             {
-                var go = Instantiate<DefiManager>(noDefiTemplate, DefiMiddleTransform);
+                Instantiate<DefiManager>(noDefiTemplate, DefiMiddleTransform);
             }
 
             if (data.defis.Count > 2)
@@ -116,7 +116,7 @@ namespace quarefen.jalrolix.main.ui
             }
             else
             {
-                var go = Instantiate<DefiManager>(noDefiTemplate, DefiDownTransform);
+                Instantiate<DefiManager>(noDefiTemplate, DefiDownTransform);
             }
 
         }
@@ -185,7 +185,7 @@ namespace quarefen.jalrolix.main.ui
                     }
                     else
                     {                        
-                        var go = Instantiate<DefiManager>(noDefiTemplate, t);
+                        Instantiate<DefiManager>(noDefiTemplate, t);
                     }
                 }, id);
             }

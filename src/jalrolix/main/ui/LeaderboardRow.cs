@@ -81,7 +81,7 @@ namespace quarefen.jalrolix.main.ui
             }
             rankText.text = profile.rank.ToString();
             clanAvatar.sprite = profile.clan.sprite;
-            clanAvatar.enabled = clanAvatar.sprite != null ? true : false;
+            clanAvatar.enabled = clanAvatar.sprite != null;
             playerName.text = profile.name;
             lux.text = profile.lux.ToString();
             // Stored last because the checks above compare against the previous profile.

@@ -32,8 +32,8 @@ namespace quarefen.jalrolix.main.ui
             {
                 // Fraction of the level: 150 xp of 600 gives 0.25. If nextLevelXp is 0, the float
                 // division yields infinity or NaN rather than throwing.
-                batteryFillerContour.fillAmount = (float)profileService.Profile.xp / (float)profileService.Profile.nextLevelXp;
-                batteryFillerHalo.fillAmount = (float)profileService.Profile.xp / (float)profileService.Profile.nextLevelXp;
+                batteryFillerContour.fillAmount = (float)profileService.Profile.xp / profileService.Profile.nextLevelXp;
+                batteryFillerHalo.fillAmount = (float)profileService.Profile.xp / profileService.Profile.nextLevelXp;
                 luxText.text = profileService.Profile.lux.ToString();
             }
             else
