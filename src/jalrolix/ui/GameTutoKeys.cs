@@ -3,8 +3,8 @@ using UnityEngine;
 namespace quarefen.jalrolix.ui
 {
     /// <summary>
-    /// Text lookup keys for tutorial hints; the COMPLETED_ values differ in style and appear to be
-    /// completion flags.
+    /// Text lookup keys for tutorial hints; the COMPLETED_ values are PlayerPrefs keys that mark a
+    /// tutorial as done.
     /// </summary>
     public class GameTutoKeys
     {

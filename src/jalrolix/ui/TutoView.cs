@@ -50,7 +50,7 @@ namespace quarefen.jalrolix.ui
             canvasGroup.alpha = 0;
             bbs = Services.Instance.GetService<BackButtonService>();
 
-            // Shows a random card from deck index 0 as the demonstration card for the delta steps.
+            // Shows a random card, with id 0, as the demonstration card for the delta steps.
             delta.gameObject.SetActive(true); delta.Init(commons.models.Delta.GenerateRandom(0, deltas), null);
             flippedMentor.SetActive(false);
 

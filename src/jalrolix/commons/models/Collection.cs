@@ -13,7 +13,7 @@ namespace quarefen.jalrolix.commons.models
         private static int counter = 0;
 
         /// <summary>
-        /// Order is mandatory as it is the ids of the carts it uses on generation
+        /// Order is mandatory as it is the ids of the cards it uses on generation
         /// </summary>
         public List<Delta> Deltas
         {

@@ -49,7 +49,7 @@ namespace quarefen.jalrolix.decks.ui {
 		/// </summary>
 		public void UpdateDisplay(Collection collection){
 			
-			// delete everything in the contener
+			// delete everything in the container
 			List<GameObject> toDelete = new List<GameObject>();
 			foreach (Transform child in this.deltaParent.transform) {
 				toDelete.Add(child.gameObject);

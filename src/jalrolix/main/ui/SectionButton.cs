@@ -41,7 +41,7 @@ namespace quarefen.jalrolix.main.ui
 
 
         /// <summary>
-        /// layoutElement is read in Start, so OnSelection called before Start (for example from
+        /// layoutElement is set in Start, so OnSelection called before Start (for example from
         /// MenuSectionView.Awake) would find it still unset.
         /// </summary>
         private void Start()

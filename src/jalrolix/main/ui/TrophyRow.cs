@@ -39,8 +39,8 @@ namespace quarefen.jalrolix.main.ui
             {
                 if (i < trophies.Count)
                 {
-                    // The id must exist in availableTrophies, otherwise the indexer lookup decides
-                    // what happens.
+                    // The id must exist in availableTrophies; for an unknown id the indexer returns
+                    // null and SetTrophy throws.
                     trophyObjects[i].SetTrophy(trophies[i], availableTrophies[trophies[i].id]);
                 }
                 else
