@@ -123,7 +123,7 @@ namespace quarefen.jalrolix.main.ui
                             };
                             errorPopup.Prepare(errorData);
                             errorPopup.Show(
-                                (bool diversion) => { recoScreen.ShowPrompt(); },
+                                (bool confirm) => { recoScreen.ShowPrompt(); },
                                 () => { recoScreen.ShowPrompt(); });
                             return;
                         }
