@@ -205,7 +205,7 @@ namespace quarefen.jalrolix.game
             {
                 OnRevealCompleted(() =>
                 {
-                    gameUI.ColorResultion(game, () =>
+                    gameUI.ColorResolution(game, () =>
                     {
                         if (game.currentState == GameState.Attack)
                         {
@@ -223,7 +223,7 @@ namespace quarefen.jalrolix.game
             }
             else
             {
-                gameUI.ColorResultion(game, () =>
+                gameUI.ColorResolution(game, () =>
                 {
                     if (game.currentState == GameState.Attack)
                     {

@@ -34,7 +34,7 @@ namespace quarefen.jalrolix.game.graphic
         private Vector3 targetPosition;
         private Coroutine dragCoroutine;
         private Quaternion targetRotation;
-        private Quaternion initalRotation;
+        private Quaternion initialRotation;
         
         public void Init(Delta delta)
         {
@@ -78,7 +78,7 @@ namespace quarefen.jalrolix.game.graphic
         public void OnBeginDrag(PointerEventData eventData, Vector3 mouseWorld)
         {
             targetPosition = transform.position;
-            initalRotation = transform.localRotation;
+            initialRotation = transform.localRotation;
             dragCoroutine = StartCoroutine(DragUpdate());
         }
 
@@ -98,7 +98,7 @@ namespace quarefen.jalrolix.game.graphic
             // The starting rotation is restored so tilt left over from dragging does not stay on
             // the tile.
             StopCoroutine(dragCoroutine);
-            transform.localRotation = initalRotation;
+            transform.localRotation = initialRotation;
         }
 
         IEnumerator DragUpdate()
@@ -118,7 +118,7 @@ namespace quarefen.jalrolix.game.graphic
                     transform.position = targetPosition;
                 }
 
-                transform.localRotation = Quaternion.Slerp(transform.localRotation, initalRotation * targetRotation, rotationSlerp);
+                transform.localRotation = Quaternion.Slerp(transform.localRotation, initialRotation * targetRotation, rotationSlerp);
                 // Reset each frame so the tile eases back upright when the pointer stops moving.
                 targetRotation = Quaternion.identity;
             }

@@ -71,7 +71,7 @@ namespace quarefen.jalrolix.game.ui {
         Vector3 targetPosition;
         Coroutine dragCoroutine;
         Quaternion targetRotation;
-        Quaternion initalRotation;
+        Quaternion initialRotation;
         Vector3 initialPosition;
 
         HashSet<int> attackTargets;
@@ -114,7 +114,7 @@ namespace quarefen.jalrolix.game.ui {
         /// Hold time in milliseconds that separates a tap (discard-pile pick) from a hold
         /// (magnify).
         /// </summary>
-        float millisecondsThreeshold = 400f;
+        float millisecondsThreshold = 400f;
 
         void Awake() {
             group = GetComponent<CanvasGroup>();
@@ -266,7 +266,7 @@ namespace quarefen.jalrolix.game.ui {
                 transform.DOKill();
 
                 targetPosition = transform.position; // inicializamos la posición
-                initalRotation = transform.localRotation;
+                initialRotation = transform.localRotation;
                 // The coroutine moves the card each frame toward targetPosition; OnDrag only
                 // updates the target.
                 dragCoroutine = StartCoroutine(DragUpdate());
@@ -340,7 +340,7 @@ namespace quarefen.jalrolix.game.ui {
                 if (dragCoroutine != null) {
                     StopCoroutine(dragCoroutine);
                 }
-                transform.localRotation = initalRotation;
+                transform.localRotation = initialRotation;
 
                 if (!attackConfirmed) {
                     // Goes back to the spot saved at the start of the interaction; speed-based, so
@@ -365,7 +365,7 @@ namespace quarefen.jalrolix.game.ui {
                     transform.position = targetPosition;
                 }
 
-                transform.localRotation = Quaternion.Slerp(transform.localRotation, initalRotation * targetRotation, rotationSlerp);
+                transform.localRotation = Quaternion.Slerp(transform.localRotation, initialRotation * targetRotation, rotationSlerp);
                 // Resets the tilt target, so the card rights itself when the pointer stops moving.
                 targetRotation = Quaternion.identity;
             }
@@ -473,7 +473,7 @@ namespace quarefen.jalrolix.game.ui {
             while (true) {
                 // Checked each frame; the card grows to 1.4 times its base scale once the hold
                 // reaches the threshold.
-                if ((DateTime.Now - pointerDownDate).TotalMilliseconds >= millisecondsThreeshold) {
+                if ((DateTime.Now - pointerDownDate).TotalMilliseconds >= millisecondsThreshold) {
                     // Dead cards grow without being raised above the others in the draw order.
                     if (!isDead) {
                         transform.SetAsLastSibling();
@@ -493,7 +493,7 @@ namespace quarefen.jalrolix.game.ui {
             transform.localScale = localScale;
             // A quick tap, not a drag, during a discard-pile pick selects this card; longer
             // presses only magnify it.
-            if ((DateTime.Now - pointerDownDate).TotalMilliseconds < millisecondsThreeshold && graveyardInteraction && !eventData.dragging) {
+            if ((DateTime.Now - pointerDownDate).TotalMilliseconds < millisecondsThreshold && graveyardInteraction && !eventData.dragging) {
                 graveyardSelectedCallback?.Invoke(this);
             }
         }

@@ -200,7 +200,7 @@ namespace quarefen.jalrolix.game.ui
             });
         }
 
-        public void PlayerEndAtack()
+        public void PlayerEndAttack()
         {
             turnIndicator.sprite = turnIndicatorOff;
         }

@@ -205,7 +205,7 @@ namespace quarefen.jalrolix.game.ui
 
         public void PlayerEndAttack(int playerId)
         {
-            this[playerId].PlayerEndAtack();
+            this[playerId].PlayerEndAttack();
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace quarefen.jalrolix.game.ui
         /// Each field is given its own player's colours, whichever player is current. The popup
         /// hides and the callback runs only when the first field's left stack finishes.
         /// </summary>
-        public void ColorResultion(rules.GameData game, Action callback)
+        public void ColorResolution(rules.GameData game, Action callback)
         {
             gamePopup.Prepare(new VSS.defaults.PopupViewData() { popupType = VSS.defaults.PopupType.alert, message = "Choix de la couleur de la partie..." });
             gamePopup.Show();
