@@ -624,21 +624,21 @@ namespace quarefen.jalrolix.game
         }
 
         /// <summary>
-        /// won holds whether firstPlayer has two empty stacks, so the value passed on is negated
-        /// and means "the first player won". If both sides have two empty stacks it is null, a
-        /// draw.
+        /// firstPlayerLost holds whether firstPlayer has two empty stacks, so the value passed on
+        /// is negated and means "the first player won". If both sides have two empty stacks it is
+        /// null, a draw.
         /// </summary>
         private void GameOver_EnterState()
         {
-            bool? won = game.firstPlayer.HasTwoStacksEmpty;
+            bool? firstPlayerLost = game.firstPlayer.HasTwoStacksEmpty;
             if (game.firstPlayer.HasTwoStacksEmpty && game.secondPlayer.HasTwoStacksEmpty)
             {
-                won = null;
+                firstPlayerLost = null;
             }
 
             if (OnGameOver != null)
             {
-                OnGameOver(won == null ? null : !won);
+                OnGameOver(firstPlayerLost == null ? null : !firstPlayerLost);
             }
         }
 
@@ -854,7 +854,7 @@ namespace quarefen.jalrolix.game
         /// </summary>
         private void OnBonusExplaination(Action callback, RulesEngine.BonusResolutionData bonus)
         {
-            string callbackText = null;
+            string tutoKey = null;
             switch (bonus.resolvedBonus.bonus)
             {
                 case Bonus.ChangeColor:
@@ -862,15 +862,15 @@ namespace quarefen.jalrolix.game
                     {
                         if (bonus.resolvedBonus.bonusColor == DeltaColor.Blue)
                         {
-                            callbackText = GameTutoKeys.BLUE_BONUS;
+                            tutoKey = GameTutoKeys.BLUE_BONUS;
                         }
                         else if (bonus.resolvedBonus.bonusColor == DeltaColor.Yellow)
                         {
-                            callbackText = GameTutoKeys.YELLOW_BONUS;
+                            tutoKey = GameTutoKeys.YELLOW_BONUS;
                         }
                         else if (bonus.resolvedBonus.bonusColor == DeltaColor.Red)
                         {
-                            callbackText = GameTutoKeys.RED_BONUS;
+                            tutoKey = GameTutoKeys.RED_BONUS;
                         }
                         hasSeenColorChange = true;
                     }
@@ -880,24 +880,24 @@ namespace quarefen.jalrolix.game
                     {
                         if (bonus.resolvedBonus.bonusValue == BonusValue.plus1)
                         {
-                            callbackText = GameTutoKeys.PLUS1;
+                            tutoKey = GameTutoKeys.PLUS1;
                         }
                         else if (bonus.resolvedBonus.bonusValue == BonusValue.plus2)
                         {
-                            callbackText = GameTutoKeys.PLUS2;
+                            tutoKey = GameTutoKeys.PLUS2;
                         }
                         else if (bonus.resolvedBonus.bonusValue == BonusValue.plus4)
                         {
-                            callbackText = GameTutoKeys.PLUS4;
+                            tutoKey = GameTutoKeys.PLUS4;
                         }
                         hasSeenPlusBonus = true;
                     }
                     break;
             }
 
-            if (callbackText != null)
+            if (tutoKey != null)
             {
-                OnShowTutoKey(callbackText, () =>
+                OnShowTutoKey(tutoKey, () =>
                 {
                     if (callback != null)
                     {

@@ -23,8 +23,8 @@ namespace quarefen.jalrolix.game
             gameUI.ShowAttackPanel(() =>
             {
                 gameUI.PlayerStartAttack(PlayerId);
-                RulesEngine.AttackOptions attackingDeltaIds = rulesEngine.GetAttackOptions(PlayerId, game);
-                gameUI.InteractableAttackPhase(PlayerId, attackingDeltaIds, (attackerId, defenserId) =>
+                RulesEngine.AttackOptions attackOptions = rulesEngine.GetAttackOptions(PlayerId, game);
+                gameUI.InteractableAttackPhase(PlayerId, attackOptions, (attackerId, defenserId) =>
                 {
                     // With a null onAttack the selection is ignored and the attack phase is never
                     // ended.

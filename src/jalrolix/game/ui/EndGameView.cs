@@ -99,14 +99,14 @@ namespace quarefen.jalrolix.game.ui
             if (battle.isVictory.HasValue && battle.isVictory.Value)
             {
                 var bs = Services.Instance.GetService<BossService>();
-                bs.SendBossBeaten(( success, t) =>
+                bs.SendBossBeaten(( success, trophy) =>
                 {
-                    if (t != null)
+                    if (trophy != null)
                     {
                         // Trophy ids must exist in availableTrophies.
-                        trophyBackground.sprite = availableTrophies[t.id].backgroundSprite;
-                        trophyImage.sprite = availableTrophies[t.id].sprite;
-                        trophyDescription.text = "NOUVEAU TROPHÉE :\n" + t.description;
+                        trophyBackground.sprite = availableTrophies[trophy.id].backgroundSprite;
+                        trophyImage.sprite = availableTrophies[trophy.id].sprite;
+                        trophyDescription.text = "NOUVEAU TROPHÉE :\n" + trophy.description;
                         trophyParent.SetActive(true);
                         // The trophy panel replaces the deck panel rather than showing beside it.
                         deckParent.SetActive(false);

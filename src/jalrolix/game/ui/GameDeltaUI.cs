@@ -271,12 +271,11 @@ namespace quarefen.jalrolix.game.ui {
                 // updates the target.
                 dragCoroutine = StartCoroutine(DragUpdate());
 
-                Vector3 worldPos = eventData.position;
-                worldPos.z = transform.position.z;
+                Vector3 screenPos = eventData.position;
+                screenPos.z = transform.position.z;
                 var camera = Camera.main;
                 // Uses the card's own z so the screen point maps onto the card's plane.
-                var test = camera.ScreenToWorldPoint(worldPos);
-                lastDragWorldPos = test;
+                lastDragWorldPos = camera.ScreenToWorldPoint(screenPos);
             } else if (graveyardInteraction) {
                 graveyardScrollRect.OnBeginDrag(eventData);
             }
@@ -284,10 +283,10 @@ namespace quarefen.jalrolix.game.ui {
 
         public void OnDrag(PointerEventData eventData) {
             if (attackInteraction && dragCoroutine != null) {
-                Vector3 worldPos = eventData.position;
+                Vector3 screenPos = eventData.position;
                 var camera = Camera.main;
-                worldPos.z = transform.position.z;
-                Vector3 currentMouseWorldPos = camera.ScreenToWorldPoint(worldPos); // obtenemos posición del mouse en espacio del mundo
+                screenPos.z = transform.position.z;
+                Vector3 currentMouseWorldPos = camera.ScreenToWorldPoint(screenPos); // obtenemos posición del mouse en espacio del mundo
                 Vector3 delta = currentMouseWorldPos - lastDragWorldPos; // obtenemos la diferencia de movimiento en espacio mundo
                 lastDragWorldPos = currentMouseWorldPos;
 

@@ -217,11 +217,11 @@ namespace quarefen.jalrolix.game.ui
         /// resolution ends, not the other two. The dictionary must hold all three stack keys or the
         /// indexer throws.
         /// </summary>
-        public void ColorResolution(Dictionary<rules.DeltaStack, commons.models.DeltaColor> d, Action callback)
+        public void ColorResolution(Dictionary<rules.DeltaStack, commons.models.DeltaColor> stackColors, Action callback)
         {
-            leftStack.ColorResolution(d[rules.DeltaStack.LeftStack], callback);
-            middleStack.ColorResolution(d[rules.DeltaStack.MiddleStack], null);
-            rightStack.ColorResolution(d[rules.DeltaStack.RightStack], null);
+            leftStack.ColorResolution(stackColors[rules.DeltaStack.LeftStack], callback);
+            middleStack.ColorResolution(stackColors[rules.DeltaStack.MiddleStack], null);
+            rightStack.ColorResolution(stackColors[rules.DeltaStack.RightStack], null);
         }
 
         /// <summary>

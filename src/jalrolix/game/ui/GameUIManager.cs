@@ -295,10 +295,10 @@ namespace quarefen.jalrolix.game.ui
             GameFieldUI attacker = this[attackerId];
             GameFieldUI defender = OtherPlayer(attackerId);
 
-            GameDeltaUI attackFieldUI = attacker.GetDelta(attackData.deltaAttackerId);
-            GameDeltaUI defendFieldUI = defender.GetDelta(attackData.deltaDefenderId);
+            GameDeltaUI attackerDeltaUI = attacker.GetDelta(attackData.deltaAttackerId);
+            GameDeltaUI defenderDeltaUI = defender.GetDelta(attackData.deltaDefenderId);
 
-            attacker.AttackAnimation(attackFieldUI, defendFieldUI, ()=> 
+            attacker.AttackAnimation(attackerDeltaUI, defenderDeltaUI, ()=> 
             {
                 if(callback != null)
                 {
