@@ -47,7 +47,6 @@ namespace quarefen.jalrolix.game
             {
                 Vector3 mousePos = eventData.position;
                 Camera cam = Camera.main;
-                MonoBehaviour mb = draggedObject as MonoBehaviour;
                 mousePos.z = dragDistance;
                 Vector3 mouseWorld = cam.ScreenToWorldPoint(mousePos);
 

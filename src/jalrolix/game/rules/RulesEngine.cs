@@ -53,10 +53,6 @@ namespace quarefen.jalrolix.game.rules {
             Defense = 2,
         }
 
-        public RulesEngine() {
-
-        }
-
         public GameData CreateGame(PlayerSettings firstPlayerSettings, PlayerSettings secondPlayerSettings) {
 
             Kilogger.Info("RULES ENGINE :: CREATING GAME");
@@ -102,7 +98,7 @@ namespace quarefen.jalrolix.game.rules {
             /*
              * SEE IF THE PLAYER 1 PLAYS 
              */
-            gameSetupData.tossResult = UnityEngine.Random.value >= 0.5f ? true : false;
+            gameSetupData.tossResult = UnityEngine.Random.value >= 0.5f;
             // The forced flag overrides the random toss after it is drawn, so player one always
             // starts when it is set.
             if (setupEvent.forcePlayer1First) {

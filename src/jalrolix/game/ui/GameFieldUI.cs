@@ -376,12 +376,11 @@ namespace quarefen.jalrolix.game.ui
 
         /// <summary>
         /// The attacker is moved last among its siblings so it draws above the other cards while it
-        /// travels. It returns to its stack's position, not to previousPosition, so the 0.3 + 0.2 +
+        /// travels. It returns to its stack's position, not to where it started, so the 0.3 + 0.2 +
         /// 0.3 second sequence ends with the card back on its stack after 0.8 seconds.
         /// </summary>
         public void AttackAnimation(GameDeltaUI attacker, GameDeltaUI defender, Action callback)
         {
-            Vector3 previousPosition = attacker.transform.position;
             attacker.transform.SetAsLastSibling();
 
             Sequence sequence = DOTween.Sequence();
