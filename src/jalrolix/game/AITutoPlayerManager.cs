@@ -30,7 +30,7 @@ namespace quarefen.jalrolix.game
             int bestScore = Int32.MinValue;
             AttackEvent choice = null;
             // When secondPlayer's right stack holds at least two cards, right always attacks
-            // right, skipping the scoring and GetAttackOptions.
+            // right, skipping the scoring of the attack options.
             if (game.secondPlayer.RightStack.Count >= 2)
             {
                 choice = new AttackEvent()

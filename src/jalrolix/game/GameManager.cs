@@ -384,8 +384,8 @@ namespace quarefen.jalrolix.game
                                     gameUI.DeltaHasBonus(attackData.nextDeltaAttackerId, currentPlayer.PlayerId))
                                 {
                                     // On a draw both cards die together. Only the attacker's death
-                                    // callback goes on, so that animation must not finish before
-                                    // the defender's one matters.
+                                    // callback goes on, so the chain does not wait for the
+                                    // defender's animation.
                                     gameUI.DieDelta(OtherPlayer.PlayerId, attackData.deltaDefenderId, attackData.nextDeltaDefenderId, () =>
                                     {
                                     });
