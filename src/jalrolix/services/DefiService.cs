@@ -123,10 +123,10 @@ namespace quarefen.jalrolix.services
         /// The challenge id is appended as a path segment, for example "/quests/42" for id 42; the
         /// server answers with the replacement challenge.
         /// </summary>
-        public void RemoveDefi(Action<Defi> callback, int defid)
+        public void RemoveDefi(Action<Defi> callback, int defiId)
         {
             var restService = VSS.Services.Instance.GetService<RESTService>();
-            restService.MakeApiRequest<REST_QuestDeleteResponse>(data.ActionUri + "/" + defid, (success, result, error) => OnRequestResult(callback, success, result, error), BestHTTP.HTTPMethods.Delete);
+            restService.MakeApiRequest<REST_QuestDeleteResponse>(data.ActionUri + "/" + defiId, (success, result, error) => OnRequestResult(callback, success, result, error), BestHTTP.HTTPMethods.Delete);
         }
 
         /// <summary>

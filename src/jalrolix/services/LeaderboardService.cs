@@ -49,7 +49,7 @@ namespace quarefen.jalrolix.services
         }
 
         [Serializable]
-        public class REST_AroundPLayer
+        public class REST_AroundPlayer
         {
             public REST_PublicProfile previous;
             public REST_PublicProfile me;
@@ -60,7 +60,7 @@ namespace quarefen.jalrolix.services
         public class REST_Leaderboard
         {
             public List<REST_PublicProfile> top;
-            public REST_AroundPLayer aroundMe;
+            public REST_AroundPlayer aroundMe;
         }
 
         [Serializable]
@@ -120,7 +120,7 @@ namespace quarefen.jalrolix.services
                     lead.clan.top.Add(new REST_PublicProfile() { Utilisateur_guide_id = (int)profileService.Profile.clan.hubyClan, Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = 10000 - i, Utilisateur_pseudo = "Huby" + i, Rank = ++rnk});
                 }
 
-                lead.clan.aroundMe = new REST_AroundPLayer();
+                lead.clan.aroundMe = new REST_AroundPlayer();
                 lead.clan.aroundMe.previous = new REST_PublicProfile() { Utilisateur_guide_id = (int)profileService.Profile.clan.hubyClan, Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = profileService.Profile.lux + 1, Utilisateur_pseudo = "Huby27", Rank = profileService.Profile.rank - 1 };
                 lead.clan.aroundMe.me = new REST_PublicProfile() { Utilisateur_guide_id = (int)profileService.Profile.clan.hubyClan, Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = profileService.Profile.lux, Utilisateur_pseudo = profileService.Profile.user, Rank = profileService.Profile.rank };
                 lead.clan.aroundMe.next = new REST_PublicProfile() { Utilisateur_guide_id = (int)profileService.Profile.clan.hubyClan, Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = profileService.Profile.lux - 1, Utilisateur_pseudo = "Huby29", Rank = profileService.Profile.rank + 1 };
@@ -137,7 +137,7 @@ namespace quarefen.jalrolix.services
                     lead.global.top.Add(new REST_PublicProfile() { Utilisateur_guide_id = UnityEngine.Random.Range(1,4), Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = 10000 - i, Utilisateur_pseudo = "Huby" + i, Rank = ++rnk });
                 }
 
-                lead.global.aroundMe = new REST_AroundPLayer();
+                lead.global.aroundMe = new REST_AroundPlayer();
                 lead.global.aroundMe.previous = new REST_PublicProfile() { Utilisateur_guide_id = UnityEngine.Random.Range(1, 4), Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = profileService.Profile.lux + 1, Utilisateur_pseudo = "Huby43", Rank = profileService.Profile.rank - 1 };
                 lead.global.aroundMe.me = new REST_PublicProfile() { Utilisateur_guide_id = (int)profileService.Profile.clan.hubyClan, Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = profileService.Profile.lux, Utilisateur_pseudo = profileService.Profile.user, Rank = profileService.Profile.rank };
                 lead.global.aroundMe.next = new REST_PublicProfile() { Utilisateur_guide_id = UnityEngine.Random.Range(1, 4), Id = UnityEngine.Random.Range(0, 100000), Utilisateur_lux = profileService.Profile.lux - 1, Utilisateur_pseudo = "Huby45", Rank = profileService.Profile.rank + 1 };

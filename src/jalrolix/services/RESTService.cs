@@ -121,7 +121,7 @@ namespace quarefen.jalrolix.services
                     {
                         Kilogger.Info("REST SERVICE :: AUTHENTICATION SUCCESS");
 
-                        // Save the refrehsed token
+                        // Save the refreshed token
                         token = refreshedToken;
                         // The refreshed token overwrites the saved one so the next launch
                         // refreshes from it.

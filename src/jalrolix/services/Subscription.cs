@@ -170,7 +170,7 @@ namespace quarefen.jalrolix.services
             RESTService restService = Services.Instance.GetService<RESTService>();
 
             // Birthdate is sent as "dd/MM/yyyy", e.g. 5 March 2012 becomes "05/03/2012".
-            var SubscriptionData = new REST_SubscriptionData
+            var subscriptionData = new REST_SubscriptionData
             {
                 firstname = registerFormData.firstname,
                 lastname = registerFormData.lastname,
@@ -183,7 +183,7 @@ namespace quarefen.jalrolix.services
             };
             restService.MakeApiRequest<REST_SubscriptionData, REST_SubscriptionResponse>
                 (data.subscribeUri
-                , SubscriptionData
+                , subscriptionData
                 , (success, response, error) =>
                 {
                     OnSubscribeResponse(callback, success, response, error);
