@@ -280,10 +280,6 @@ namespace quarefen.jalrolix.services
 
             if (!data.IsMocked)
             {
-                var datas = new REST_SearchLeaderboardData()
-                {
-                    searchContent = searchContent
-                };
                 restService.MakeApiRequest<REST_LeaderboardSearch>(data.actionUri+"/"+searchContent, (success, result, error) => OnRequestResult(callback, success, result, error), BestHTTP.HTTPMethods.Get);
             }
             else
@@ -332,15 +328,15 @@ namespace quarefen.jalrolix.services
             PublicProfile profile = null;
 
             var resultList = new List<PublicProfile>();
-            foreach (var list in result.list)
+            foreach (var entry in result.list)
             {
                 profile = new PublicProfile()
                 {
-                    id = list.Id,
-                    name = list.Utilisateur_pseudo,
-                    rank = list.Rank,
-                    clan = data.clans[(HubyClan)list.Utilisateur_guide_id],
-                    lux = list.Utilisateur_lux
+                    id = entry.Id,
+                    name = entry.Utilisateur_pseudo,
+                    rank = entry.Rank,
+                    clan = data.clans[(HubyClan)entry.Utilisateur_guide_id],
+                    lux = entry.Utilisateur_lux
                 };
                 resultList.Add(profile);
             }

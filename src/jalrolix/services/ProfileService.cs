@@ -21,8 +21,6 @@ namespace quarefen.jalrolix.services
         private Profile profile;
         public Profile Profile { get { return profile; } }
 
-        public ProfileService() { }
-
         protected override void DoInit()
         {
             this.profileSaver = new BinaryFileSaver<Profile>();

@@ -14,8 +14,6 @@ namespace quarefen.jalrolix.services
     {
         #region BASE_SERVICE
 
-        public ReconService() { }
-
         protected override void DoInit()
         {
         }

@@ -150,8 +150,7 @@ namespace quarefen.jalrolix.services
             {
                 Texture2D texture = DownloadHandlerTexture.GetContent(www);
                 // The pivot is centred, (0.5, 0.5), and the sprite covers the whole texture.
-                Sprite defaultSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-                story.sprite = defaultSprite;
+                story.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 if (callback != null)
                 {
                     callback(story);

@@ -9,8 +9,6 @@ namespace quarefen.jalrolix.services.test
     /// </summary>
     public class PlayerServiceTest : MonoBehaviour
     {
-        public PlayerServiceTest() { }
-
         private void Start()
         {
             RESTService rest = Services.Instance.GetService<RESTService>();
