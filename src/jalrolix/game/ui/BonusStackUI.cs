@@ -26,8 +26,7 @@ namespace quarefen.jalrolix.game.ui
             // A copy grows four times larger and fades out as a pulse, then is destroyed.
             GameObject imgCopy = Instantiate(this.gameObject, transform, true);
             imgCopy.transform.DOScale(4, animationDuration);
-            var t = imgCopy.GetComponent<Image>().DOFade(0, animationDuration);
-            t.OnComplete(() => {
+            imgCopy.GetComponent<Image>().DOFade(0, animationDuration).OnComplete(() => {
                 Destroy(imgCopy);
             });
         }
