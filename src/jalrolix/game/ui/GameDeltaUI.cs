@@ -71,7 +71,7 @@ namespace quarefen.jalrolix.game.ui {
         Vector3 targetPosition;
         Coroutine dragCoroutine;
         Quaternion targetRotation;
-        Quaternion initalRotation;
+        Quaternion initialRotation;
         Vector3 initialPosition;
 
         HashSet<int> attackTargets;
@@ -114,7 +114,7 @@ namespace quarefen.jalrolix.game.ui {
         /// Hold time in milliseconds that separates a tap (discard-pile pick) from a hold
         /// (magnify).
         /// </summary>
-        float millisecondsThreeshold = 400f;
+        float millisecondsThreshold = 400f;
 
         void Awake() {
             group = GetComponent<CanvasGroup>();
@@ -266,17 +266,16 @@ namespace quarefen.jalrolix.game.ui {
                 transform.DOKill();
 
                 targetPosition = transform.position; // inicializamos la posición
-                initalRotation = transform.localRotation;
+                initialRotation = transform.localRotation;
                 // The coroutine moves the card each frame toward targetPosition; OnDrag only
                 // updates the target.
                 dragCoroutine = StartCoroutine(DragUpdate());
 
-                Vector3 worldPos = eventData.position;
-                worldPos.z = transform.position.z;
+                Vector3 screenPos = eventData.position;
+                screenPos.z = transform.position.z;
                 var camera = Camera.main;
                 // Uses the card's own z so the screen point maps onto the card's plane.
-                var test = camera.ScreenToWorldPoint(worldPos);
-                lastDragWorldPos = test;
+                lastDragWorldPos = camera.ScreenToWorldPoint(screenPos);
             } else if (graveyardInteraction) {
                 graveyardScrollRect.OnBeginDrag(eventData);
             }
@@ -284,10 +283,10 @@ namespace quarefen.jalrolix.game.ui {
 
         public void OnDrag(PointerEventData eventData) {
             if (attackInteraction && dragCoroutine != null) {
-                Vector3 worldPos = eventData.position;
+                Vector3 screenPos = eventData.position;
                 var camera = Camera.main;
-                worldPos.z = transform.position.z;
-                Vector3 currentMouseWorldPos = camera.ScreenToWorldPoint(worldPos); // obtenemos posición del mouse en espacio del mundo
+                screenPos.z = transform.position.z;
+                Vector3 currentMouseWorldPos = camera.ScreenToWorldPoint(screenPos); // obtenemos posición del mouse en espacio del mundo
                 Vector3 delta = currentMouseWorldPos - lastDragWorldPos; // obtenemos la diferencia de movimiento en espacio mundo
                 lastDragWorldPos = currentMouseWorldPos;
 
@@ -340,7 +339,7 @@ namespace quarefen.jalrolix.game.ui {
                 if (dragCoroutine != null) {
                     StopCoroutine(dragCoroutine);
                 }
-                transform.localRotation = initalRotation;
+                transform.localRotation = initialRotation;
 
                 if (!attackConfirmed) {
                     // Goes back to the spot saved at the start of the interaction; speed-based, so
@@ -365,7 +364,7 @@ namespace quarefen.jalrolix.game.ui {
                     transform.position = targetPosition;
                 }
 
-                transform.localRotation = Quaternion.Slerp(transform.localRotation, initalRotation * targetRotation, rotationSlerp);
+                transform.localRotation = Quaternion.Slerp(transform.localRotation, initialRotation * targetRotation, rotationSlerp);
                 // Resets the tilt target, so the card rights itself when the pointer stops moving.
                 targetRotation = Quaternion.identity;
             }
@@ -473,7 +472,7 @@ namespace quarefen.jalrolix.game.ui {
             while (true) {
                 // Checked each frame; the card grows to 1.4 times its base scale once the hold
                 // reaches the threshold.
-                if ((DateTime.Now - pointerDownDate).TotalMilliseconds >= millisecondsThreeshold) {
+                if ((DateTime.Now - pointerDownDate).TotalMilliseconds >= millisecondsThreshold) {
                     // Dead cards grow without being raised above the others in the draw order.
                     if (!isDead) {
                         transform.SetAsLastSibling();
@@ -493,7 +492,7 @@ namespace quarefen.jalrolix.game.ui {
             transform.localScale = localScale;
             // A quick tap, not a drag, during a discard-pile pick selects this card; longer
             // presses only magnify it.
-            if ((DateTime.Now - pointerDownDate).TotalMilliseconds < millisecondsThreeshold && graveyardInteraction && !eventData.dragging) {
+            if ((DateTime.Now - pointerDownDate).TotalMilliseconds < millisecondsThreshold && graveyardInteraction && !eventData.dragging) {
                 graveyardSelectedCallback?.Invoke(this);
             }
         }

@@ -200,7 +200,7 @@ namespace quarefen.jalrolix.game.ui
             });
         }
 
-        public void PlayerEndAtack()
+        public void PlayerEndAttack()
         {
             turnIndicator.sprite = turnIndicatorOff;
         }
@@ -217,11 +217,11 @@ namespace quarefen.jalrolix.game.ui
         /// resolution ends, not the other two. The dictionary must hold all three stack keys or the
         /// indexer throws.
         /// </summary>
-        public void ColorResolution(Dictionary<rules.DeltaStack, commons.models.DeltaColor> d, Action callback)
+        public void ColorResolution(Dictionary<rules.DeltaStack, commons.models.DeltaColor> stackColors, Action callback)
         {
-            leftStack.ColorResolution(d[rules.DeltaStack.LeftStack], callback);
-            middleStack.ColorResolution(d[rules.DeltaStack.MiddleStack], null);
-            rightStack.ColorResolution(d[rules.DeltaStack.RightStack], null);
+            leftStack.ColorResolution(stackColors[rules.DeltaStack.LeftStack], callback);
+            middleStack.ColorResolution(stackColors[rules.DeltaStack.MiddleStack], null);
+            rightStack.ColorResolution(stackColors[rules.DeltaStack.RightStack], null);
         }
 
         /// <summary>
@@ -376,12 +376,11 @@ namespace quarefen.jalrolix.game.ui
 
         /// <summary>
         /// The attacker is moved last among its siblings so it draws above the other cards while it
-        /// travels. It returns to its stack's position, not to previousPosition, so the 0.3 + 0.2 +
+        /// travels. It returns to its stack's position, not to where it started, so the 0.3 + 0.2 +
         /// 0.3 second sequence ends with the card back on its stack after 0.8 seconds.
         /// </summary>
         public void AttackAnimation(GameDeltaUI attacker, GameDeltaUI defender, Action callback)
         {
-            Vector3 previousPosition = attacker.transform.position;
             attacker.transform.SetAsLastSibling();
 
             Sequence sequence = DOTween.Sequence();
