@@ -20,7 +20,7 @@ namespace quarefen.services.analytics {
 		/// Allows `if (ae)` as a null check. Callers use this to skip a missing event or header.
 		/// </summary>
 		public static implicit operator bool (AnalyticsEvent ae) {
-			return ae == null ? false : true;
+			return ae != null;
 		}
 		/// <summary>
 		/// Adds this event's values into the dictionary the header returns. A duplicate key throws

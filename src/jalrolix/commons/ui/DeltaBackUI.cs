@@ -22,10 +22,10 @@ namespace quarefen.jalrolix.commons.ui
         public void Init(Deltas deltas, DeltaBack back)
         {
             // Shadow
-            shadow.enabled = back.BonusShadow ? true : false;
+            shadow.enabled = back.BonusShadow;
             shadow.sprite = back.BonusShadow;
             // Halo
-            halo.enabled = back.BonusHalo ? true : false;
+            halo.enabled = back.BonusHalo;
             halo.sprite = back.BonusHalo;
             if (back.Color != DeltaColor.None)
             {
@@ -36,7 +36,7 @@ namespace quarefen.jalrolix.commons.ui
                 halo.color = Color.white;
             }
             // Bonus
-            bonus.enabled = back.BonusInline ? true : false;
+            bonus.enabled = back.BonusInline;
             bonus.sprite = back.BonusInline;
         }
     }
